@@ -26,8 +26,8 @@ public class HUD : MonoBehaviour
 
     public void Show()
     {
-        ShowOrHidePauseButtion(true);
         panel.Transition(panel.defaultOnTransition);
+        ShowOrHidePauseButtion(true);
     }
 
     public void Hide()

@@ -97,8 +97,8 @@ public class LevelUp_Screen : MonoBehaviour
 		var selectedHat = GameData.SelectedHat();
 		// The two stat sets differ only in level, so the rating change shown is the level's effect
 		// alone with the current racket and hat.
-		var playerStatsStart = new PlayerStats(GameData.SelectedCharacter(), selectedRacket, selectedHat, levelStart);
-		var playerStatsEnd = new PlayerStats(GameData.SelectedCharacter(), selectedRacket, selectedHat, levelEnd);
+		var playerStatsStart = new PlayerStats(GameData.SelectedCharacter(), selectedRacket, selectedHat, levelStart, false);
+		var playerStatsEnd = new PlayerStats(GameData.SelectedCharacter(), selectedRacket, selectedHat, levelEnd, false);
 
 		// set text
 

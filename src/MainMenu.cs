@@ -67,7 +67,7 @@ public class MainMenu : MonoBehaviour
 		{
 			// The first play starts at event 0, 0 instead of going through the mode menu.
 			GameData.SetCurrentEvent(0, 0);
-			ActionCamera.instance.PlayTitleOut();
+			ActionCamera.instance.PlayTitleOut(false, false);
 			GetComponent<Panel>().Transition("Off");
 
 			playButton.GetComponent<PlayAudio>().PlayClip("Music_End");

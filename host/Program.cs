@@ -1,0 +1,226 @@
+// The start: builds the scene from the game's real classes, then reads typed commands from standard
+// input (one a line, '#' starts a comment), runs frames and prints the screen. PlayerPrefs live in a
+// file (default under the user's home, or --prefs FILE), saved at the end of input or on quit.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		Console.OutputEncoding = Encoding.UTF8;
+		string prefs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".tennis", "prefs.json");
+		for (int i = 0; i + 1 < args.Length; ++i)
+		{
+			if (args[i] == "--prefs") prefs = args[i + 1];
+		}
+		PlayerPrefs.FilePath = prefs;
+		Debug.sink = Console.WriteLine;
+
+		Scene.Build();
+
+		string line;
+		while (!Engine.quitRequested && (line = Console.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#")) continue;
+			Console.WriteLine("> " + line);
+			try { Commands.Run(line); }
+			catch (Exception e) when (e is ArgumentException || e is FormatException || e is InvalidOperationException || e is IndexOutOfRangeException)
+			{
+				Console.WriteLine("[host] " + e.Message);
+			}
+		}
+		Engine.SendToAll("OnApplicationQuit");
+		PlayerPrefs.Save();
+		return 0;
+	}
+}
+
+/// <summary>The typed commands (see README.md).</summary>
+public static class Commands
+{
+	public static void Run(string line)
+	{
+		string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		switch (w[0])
+		{
+			case "frames": Frames(int.Parse(w[1])); break;
+			case "wait": Frames((int)Math.Round(float.Parse(w[1]) / UnityEngine.Time.FrameTime)); break;
+			case "hold": UnityEngine.Input.PressKey(Key(w[1])); Frames(1); break;
+			case "release": UnityEngine.Input.ReleaseKey(Key(w[1])); Frames(1); break;
+			case "tap":
+				foreach (string k in w.Skip(1)) UnityEngine.Input.PressKey(Key(k));
+				Frames(1);
+				foreach (string k in w.Skip(1).Reverse()) UnityEngine.Input.ReleaseKey(Key(k));
+				Frames(1);
+				break;
+			case "touch": Touch(w); Frames(1); break;
+			case "click": UnityEngine.Input.ClickMouse(new Vector2(float.Parse(w[1]), float.Parse(w[2]))); Frames(1); break;
+			case "press": Press(string.Join(" ", w.Skip(1))); break;
+			case "call": Call(w[1], w.Skip(2).ToArray()); break;
+			case "scroll": Scroll(w[1], float.Parse(w[2])); Frames(1); break;
+			case "background":
+				Engine.SendToAll("OnApplicationPause", true);
+				Engine.SendToAll("OnApplicationFocus", false);
+				break;
+			case "foreground":
+				Engine.SendToAll("OnApplicationPause", false);
+				Engine.SendToAll("OnApplicationFocus", true);
+				Frames(1);
+				break;
+			case "show": Console.Write(ScreenPrinter.Print()); break;
+			case "prefs":
+				foreach (string key in w.Skip(1))
+				{
+					string s = PlayerPrefs.GetString(key, null);
+					Console.WriteLine("pref " + key + " = " + (s ?? PlayerPrefs.GetInt(key, 0).ToString()));
+				}
+				break;
+			case "quit": Application.Quit(); break;
+			default: throw new ArgumentException("unknown command: " + w[0]);
+		}
+	}
+
+	public static void Frames(int count)
+	{
+		for (int i = 0; i < count && !Engine.quitRequested; ++i) Engine.Step();
+	}
+
+	static KeyCode Key(string name)
+	{
+		switch (name.ToLowerInvariant())
+		{
+			case "left": return KeyCode.LeftArrow;
+			case "right": return KeyCode.RightArrow;
+			case "up": return KeyCode.UpArrow;
+			case "down": return KeyCode.DownArrow;
+			case "shift": return KeyCode.LeftShift;
+			default: return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+		}
+	}
+
+	static void Touch(string[] w)
+	{
+		int id = int.Parse(w[2]);
+		switch (w[1])
+		{
+			case "down": UnityEngine.Input.TouchDown(id, new Vector2(float.Parse(w[3]), float.Parse(w[4]))); break;
+			case "move": UnityEngine.Input.TouchMove(id, new Vector2(float.Parse(w[3]), float.Parse(w[4]))); break;
+			case "up": UnityEngine.Input.TouchUp(id); break;
+			default: throw new ArgumentException("touch down|move|up ID [X Y]");
+		}
+	}
+
+	/// <summary>A tap on a shown button: runs what the scene wired to its OnClick.</summary>
+	static void Press(string name)
+	{
+		GameObject button = Scene.Buttons.Keys.FirstOrDefault(b => b && b.name == name && b.activeInHierarchy && b.GetComponent<Button>().interactable);
+		if (button == null) throw new ArgumentException("no shown button named " + name);
+		foreach (Action a in Scene.Buttons[button]) a();
+		Frames(1);
+	}
+
+	static void Scroll(string name, float position)
+	{
+		GameObject go = GameObject.Find(name);
+		if (go == null || go.GetComponent<ScrollRect>() == null) throw new ArgumentException("no scroll view named " + name);
+		go.GetComponent<ScrollRect>().horizontalNormalizedPosition = position;
+	}
+
+	/// <summary>call [path:]Type.Method args — what a Button's OnClick or an animation event does.</summary>
+	static void Call(string target, string[] args)
+	{
+		string path = null;
+		int colon = target.IndexOf(':');
+		if (colon >= 0)
+		{
+			path = target.Substring(0, colon);
+			target = target.Substring(colon + 1);
+		}
+		int dot = target.LastIndexOf('.');
+		string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+		Type type = typeof(GameData).Assembly.GetType(typeName) ?? typeof(GameObject).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName);
+		if (type == null) throw new ArgumentException("no type " + typeName);
+		MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+			.FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length);
+		if (method == null) throw new ArgumentException("no public method " + target + " taking " + args.Length + " arguments");
+		object instance = null;
+		if (!method.IsStatic)
+		{
+			GameObject go = path == null ? null : GameObject.Find(path);
+			instance = go != null ? go.GetComponent(type) : Scene.All().Select(g => g.GetComponent(type)).Where(c => c != null).OrderBy(c => ((Component)c).gameObject.activeInHierarchy ? 0 : 1).FirstOrDefault();
+			if (instance == null) throw new ArgumentException("no " + typeName + " in the scene");
+		}
+		ParameterInfo[] ps = method.GetParameters();
+		object[] values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+		try { method.Invoke(instance, values); }
+		catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+		Frames(1);
+	}
+
+	static object Convert(string s, Type type)
+	{
+		if (type == typeof(string)) return s;
+		if (type.IsEnum) return Enum.Parse(type, s, true);
+		if (type == typeof(GameObject)) return GameObject.Find(s) ?? throw new ArgumentException("no object " + s);
+		if (typeof(Component).IsAssignableFrom(type)) return (GameObject.Find(s) ?? throw new ArgumentException("no object " + s)).GetComponent(type);
+		return System.Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
+	}
+}
+
+/// <summary>Prints the screen: the shown panels with their shown objects and texts.</summary>
+public static class ScreenPrinter
+{
+	public static string Print()
+	{
+		StringBuilder sb = new StringBuilder();
+		sb.AppendLine("--- screen " + UnityEngine.Screen.width + "x" + UnityEngine.Screen.height + " at " + UnityEngine.Time.time.ToString("0.00") + " s, coins " + GameData.GetCoins());
+		foreach (GameObject root in Scene.All().Where(g => g.transform.parent == null && g.activeInHierarchy)) Walk(root.transform, sb, 0, false);
+		sb.AppendLine("music: " + string.Join(", ", AudioController.Playing.Where(s => s.StartsWith("Music_")).OrderBy(s => s)) + (AudioController.IsMuted ? " (muted)" : ""));
+		return sb.ToString();
+	}
+
+	static void Walk(Transform t, StringBuilder sb, int depth, bool inPanel)
+	{
+		GameObject go = t.gameObject;
+		if (!go.activeSelf) return;
+		if (go.GetComponent<Panel>() != null)
+		{
+			Animator a = go.GetComponent<Animator>();
+			string anim = a == null ? "" : a.state != "" ? " (" + a.state + ")" : a.triggers.Count > 0 ? " (" + a.triggers.Last() + ")" : "";
+			sb.AppendLine("[" + Path(t) + "]" + anim);
+			foreach (Transform child in t) Walk(child, sb, 1, true);
+			return;
+		}
+		StringBuilder inner = new StringBuilder();
+		foreach (Transform child in t) Walk(child, inner, depth + 1, inPanel);
+		Text text = go.GetComponent<Text>();
+		Button button = go.GetComponent<Button>();
+		Image image = go.GetComponent<Image>();
+		bool plainLeaf = t.childCount == 0 && go.GetComponents<Component>().Length == 1;
+		if (inPanel && (text != null || button != null || image != null || inner.Length > 0 || plainLeaf))
+		{
+			string line = new string(' ', 2 * depth) + go.name;
+			if (text != null) line += " = \"" + text.text + "\"";
+			if (button != null) line += button.interactable ? " (button)" : " (button, disabled)";
+			if (image != null) line += " fill " + image.fillAmount.ToString("0.00");
+			sb.AppendLine(line);
+		}
+		sb.Append(inner);
+	}
+
+	static string Path(Transform t)
+	{
+		return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+	}
+}

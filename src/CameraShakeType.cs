@@ -1,0 +1,9 @@
+/// <summary>
+/// Events that shake the camera
+/// </summary>
+public enum CameraShakeType
+{
+    OpponentHit,
+    ServeHit,
+    Hit
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Panels that can be reached through the PanelManager
+/// </summary>
+public enum PanelID
+{
+    LowPRSS
+}
