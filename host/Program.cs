@@ -181,16 +181,39 @@ public static class Commands
 /// <summary>Prints the screen: the shown panels with their shown objects and texts.</summary>
 public static class ScreenPrinter
 {
+	static readonly List<StringBuilder> blocks = new List<StringBuilder>();
+
 	public static string Print()
 	{
 		StringBuilder sb = new StringBuilder();
 		sb.AppendLine("--- screen " + UnityEngine.Screen.width + "x" + UnityEngine.Screen.height + " at " + UnityEngine.Time.time.ToString("0.00") + " s, coins " + GameData.GetCoins());
-		foreach (GameObject root in Scene.All().Where(g => g.transform.parent == null && g.activeInHierarchy)) Walk(root.transform, sb, 0, false);
+		blocks.Clear();
+		foreach (GameObject root in Scene.All().Where(g => g.transform.parent == null && g.activeInHierarchy)) Walk(root.transform, null, 0);
+		foreach (StringBuilder block in blocks) sb.Append(block);
+		TennisCourt court = TennisCourt.instance;
+		if (court != null && court.player.gameObject.activeInHierarchy)
+		{
+			sb.AppendLine("court: " + GameState.instance.state + (court.isPaused ? " (paused)" : "") + ", player " + Flat(court.player.transform.position) + ", opponent " + Flat(court.opponent.transform.position)
+				+ ", ball " + (court.ball.IsVisible() ? court.ball.transform.position.ToString() : "hidden"));
+			foreach (TennisCourtReturnCircle circle in court.player.basePlayer.returnCircles.Where(c => c.transform.GetChild(0).gameObject.activeSelf))
+			{
+				sb.AppendLine("return circle at " + Flat(circle.transform.position));
+			}
+			foreach (CourtItem item in CourtItemSpawner.instance.spawnedItems.Where(i => i != null && i.state == CourtItem.State.Alive))
+			{
+				sb.AppendLine("court item " + item.type + " at " + Flat(item.transform.position));
+			}
+		}
 		sb.AppendLine("music: " + string.Join(", ", AudioController.Playing.Where(s => s.StartsWith("Music_")).OrderBy(s => s)) + (AudioController.IsMuted ? " (muted)" : ""));
 		return sb.ToString();
 	}
 
-	static void Walk(Transform t, StringBuilder sb, int depth, bool inPanel)
+	static string Flat(Vector3 p)
+	{
+		return "(" + p.x.ToString("0.0") + ", " + p.z.ToString("0.0") + ")";
+	}
+
+	static void Walk(Transform t, StringBuilder sb, int depth)
 	{
 		GameObject go = t.gameObject;
 		if (!go.activeSelf) return;
@@ -198,17 +221,21 @@ public static class ScreenPrinter
 		{
 			Animator a = go.GetComponent<Animator>();
 			string anim = a == null ? "" : a.state != "" ? " (" + a.state + ")" : a.triggers.Count > 0 ? " (" + a.triggers.Last() + ")" : "";
+			sb = new StringBuilder();
+			blocks.Add(sb);
 			sb.AppendLine("[" + Path(t) + "]" + anim);
-			foreach (Transform child in t) Walk(child, sb, 1, true);
+			foreach (Transform child in t) Walk(child, sb, 1);
 			return;
 		}
 		StringBuilder inner = new StringBuilder();
-		foreach (Transform child in t) Walk(child, inner, depth + 1, inPanel);
+		int mark = blocks.Count;
+		foreach (Transform child in t) Walk(child, sb == null ? null : inner, depth + 1);
+		if (sb == null) return;
 		Text text = go.GetComponent<Text>();
 		Button button = go.GetComponent<Button>();
 		Image image = go.GetComponent<Image>();
 		bool plainLeaf = t.childCount == 0 && go.GetComponents<Component>().Length == 1;
-		if (inPanel && (text != null || button != null || image != null || inner.Length > 0 || plainLeaf))
+		if (text != null || button != null || image != null || inner.Length > 0 || plainLeaf)
 		{
 			string line = new string(' ', 2 * depth) + go.name;
 			if (text != null) line += " = \"" + text.text + "\"";

@@ -117,7 +117,7 @@ public static partial class Scene
 	/// objects created; and a blank placeholder of its type for an art or label reference left
 	/// unset (prefab fields get a placeholder prefab, effects a particle system).
 	/// </summary>
-	static void Fill(object target, GameObject owner)
+	static void Fill(object target, GameObject owner, string prefix = "")
 	{
 		for (Type t = target.GetType(); t != null && t.Assembly == typeof(GameData).Assembly; t = t.BaseType)
 		{
@@ -132,20 +132,20 @@ public static partial class Scene
 				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
 				{
 					filled = value ?? Activator.CreateInstance(ft);
-					foreach (object item in (IList)filled) if (item != null && !(item is UnityEngine.Object) && !item.GetType().IsPrimitive && !item.GetType().IsEnum && !(item is string)) Fill(item, owner);
+					foreach (object item in (IList)filled) if (item != null && !(item is UnityEngine.Object) && !item.GetType().IsPrimitive && !item.GetType().IsEnum && !(item is string)) Fill(item, owner, prefix);
 				}
 				else if (typeof(UnityEngine.Object).IsAssignableFrom(ft))
 				{
-					if (!((UnityEngine.Object)value)) filled = Placeholder(ft, f.Name, owner) ?? value;
+					if (!((UnityEngine.Object)value)) filled = Placeholder(ft, prefix + f.Name, owner) ?? value;
 				}
 				else if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && ft.Assembly == typeof(GameData).Assembly)
 				{
-					Fill(filled, owner);
+					Fill(filled, owner, prefix + f.Name + ".");
 				}
 				else if (!ft.IsValueType && ft.IsSerializable && ft.Assembly == typeof(GameData).Assembly && !typeof(Delegate).IsAssignableFrom(ft))
 				{
 					filled = value ?? Activator.CreateInstance(ft);
-					Fill(filled, owner);
+					Fill(filled, owner, prefix + f.Name + ".");
 				}
 				f.SetValue(target, filled);
 			}

@@ -111,6 +111,8 @@ public static partial class Scene
 
 		// ---------------------------------------------------------------- match objects
 		TennisCourt court = Add<TennisCourt>(Go("TennisCourt"));
+		court.courtWidth = 16f;
+		court.courtLength = 32f;
 		court.ballPrefab = BallPrefab();
 		court.playerPrefab = PlayerPrefab();
 		court.opponentPrefab = OpponentPrefab();
