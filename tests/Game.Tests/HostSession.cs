@@ -12,7 +12,9 @@ public sealed class HostSession : IDisposable
 {
 	public readonly string PrefsFile = Path.Combine(Path.GetTempPath(), "tennis-test-" + Guid.NewGuid().ToString("N") + ".json");
 
-	public string Run(string commands)
+	Process live;
+
+	Process Start()
 	{
 		string host = Path.Combine(AppContext.BaseDirectory, "Host.dll");
 		ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + host + "\" --prefs \"" + PrefsFile + "\"")
@@ -22,7 +24,39 @@ public sealed class HostSession : IDisposable
 			UseShellExecute = false,
 			WorkingDirectory = AppContext.BaseDirectory,
 		};
-		using (Process p = Process.Start(info))
+		return Process.Start(info);
+	}
+
+	/// <summary>Plays interactively: sends the commands and a 'show', returns what they printed.</summary>
+	public string Send(string commands)
+	{
+		if (live == null) live = Start();
+		live.StandardInput.Write(commands.Replace("; ", "\n") + "\nshow\n");
+		live.StandardInput.Flush();
+		System.Text.StringBuilder sb = new System.Text.StringBuilder();
+		string line;
+		while ((line = live.StandardOutput.ReadLine()) != null)
+		{
+			sb.AppendLine(line);
+			if (line.StartsWith("music:")) break;
+		}
+		Assert.DoesNotContain("[exception]", sb.ToString());
+		return sb.ToString();
+	}
+
+	/// <summary>Ends an interactive session as the end of input does (PlayerPrefs saved).</summary>
+	public string End()
+	{
+		live.StandardInput.Close();
+		string rest = live.StandardOutput.ReadToEnd();
+		live.WaitForExit();
+		live = null;
+		return rest;
+	}
+
+	public string Run(string commands)
+	{
+		using (Process p = Start())
 		{
 			p.StandardInput.Write(commands.Replace("; ", "\n"));
 			p.StandardInput.Close();
@@ -52,6 +86,7 @@ public sealed class HostSession : IDisposable
 
 	public void Dispose()
 	{
+		if (live != null && !live.HasExited) live.Kill();
 		File.Delete(PrefsFile);
 	}
 }
