@@ -182,6 +182,7 @@ public static class Commands
 public static class ScreenPrinter
 {
 	static readonly List<StringBuilder> blocks = new List<StringBuilder>();
+	static int soundsShown;
 
 	public static string Print()
 	{
@@ -193,8 +194,9 @@ public static class ScreenPrinter
 		TennisCourt court = TennisCourt.instance;
 		if (court != null && court.player.gameObject.activeInHierarchy)
 		{
-			sb.AppendLine("court: " + GameState.instance.state + (court.isPaused ? " (paused)" : "") + ", player " + Flat(court.player.transform.position) + ", opponent " + Flat(court.opponent.transform.position)
-				+ ", ball " + (court.ball.IsVisible() ? court.ball.transform.position.ToString() : "hidden"));
+			sb.AppendLine("court: " + GameState.instance.state + (court.isPaused ? " (paused)" : "") + ", player " + Flat(court.player.transform.position) + ", opponent " + Flat(court.opponent.transform.position) + (court.opponent.IsDazed() ? " dazed" : "")
+				+ ", ball " + (court.ball.IsVisible() ? court.ball.transform.position.ToString() : "hidden")
+				+ (ServeGauge.instance.meshNode.activeSelf ? ServeGauge.IsSpawning() ? ", serve gauge spawning" : ", serve gauge ready" : ""));
 			foreach (TennisCourtReturnCircle circle in court.player.basePlayer.returnCircles.Where(c => c.transform.GetChild(0).gameObject.activeSelf))
 			{
 				sb.AppendLine("return circle at " + Flat(circle.transform.position));
@@ -204,6 +206,8 @@ public static class ScreenPrinter
 				sb.AppendLine("court item " + item.type + " at " + Flat(item.transform.position));
 			}
 		}
+		sb.AppendLine("sounds: " + string.Join(", ", AudioController.Played.Skip(soundsShown).GroupBy(s => s).Select(g => g.Count() > 1 ? g.Key + " x" + g.Count() : g.Key)));
+		soundsShown = AudioController.Played.Count;
 		sb.AppendLine("music: " + string.Join(", ", AudioController.Playing.Where(s => s.StartsWith("Music_")).OrderBy(s => s)) + (AudioController.IsMuted ? " (muted)" : ""));
 		return sb.ToString();
 	}
@@ -240,7 +244,7 @@ public static class ScreenPrinter
 			string line = new string(' ', 2 * depth) + go.name;
 			if (text != null) line += " = \"" + text.text + "\"";
 			if (button != null) line += button.interactable ? " (button)" : " (button, disabled)";
-			if (image != null) line += " fill " + image.fillAmount.ToString("0.00");
+			if (image != null && image.fillAmount < 1f) line += " fill " + image.fillAmount.ToString("0.00");
 			sb.AppendLine(line);
 		}
 		sb.Append(inner);

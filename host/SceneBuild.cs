@@ -17,7 +17,7 @@ public static partial class Scene
 		Engine.LoadScene(BuildObjects);
 		// One frame, as a loaded scene runs Start; then the screens that begin hidden are hidden.
 		Engine.Step();
-		foreach (GameObject go in All().Where(g => g.GetComponent<Panel>() != null && !new[] { "MainMenu", "HUD", "ScoreBoard", "Announcements" }.Contains(g.name)))
+		foreach (GameObject go in All().Where(g => g.GetComponent<Panel>() != null && !new[] { "MainMenu", "HUD", "ScoreBoard", "Announcements", "PowerUpVignette", "Arrows" }.Contains(g.name)))
 		{
 			go.SetActive(false);
 		}
@@ -161,14 +161,22 @@ public static partial class Scene
 		CoinCollectionDisplayText coinText = Add<CoinCollectionDisplayText>(popups, "CoinCollectionDisplayText");
 		coinText.canvas = canvas;
 		coinText.camera = normal;
-		PowerUpVignette vignette = Add<PowerUpVignette>(canvasGo, "PowerUpVignette");
+		PowerUpVignette vignette = Add<PowerUpVignette>(Screen(canvasGo, "PowerUpVignette"));
+		foreach (string overlay in new[] { "hyperMode", "chargeSpeed", "movementSpeed" })
+		{
+			GameObject o = Go(overlay, vignette.gameObject, true);
+			o.SetActive(false);
+			typeof(PowerUpVignette).GetField(overlay).SetValue(vignette, o);
+		}
 		HUD hudScript = Add<HUD>(hud);
 		ScoreBoard scoreBoard = Add<ScoreBoard>(Screen(hud, "ScoreBoard"));
 		scoreBoard.animator = scoreBoard.GetComponent<Animator>();
 		court.scoreBoard = scoreBoard;
 		Score_EndOfPoint endOfPoint = Add<Score_EndOfPoint>(Go("EndOfPoint", hud, true));
 		court.endOfPointDisplay = endOfPoint;
-		Arrows arrows = Add<Arrows>(canvasGo, "Arrows");
+		Arrows arrows = Add<Arrows>(Screen(canvasGo, "Arrows"));
+		arrows.leftArrow = Add<Animator>(Add<Image>(arrows.gameObject, "leftArrow").gameObject);
+		arrows.rightArrow = Add<Animator>(Add<Image>(arrows.gameObject, "rightArrow").gameObject);
 
 		GameObject mainMenu = Screen(canvasGo, "MainMenu");
 		MainMenu mainMenuScript = Add<MainMenu>(mainMenu);

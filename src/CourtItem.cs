@@ -105,8 +105,6 @@ public class CourtItem : MonoBehaviour
             {
                 Destroy(gameObject);
             }
-
-            AudioController.Play("Pickup_Clear");
         }
     }
 

@@ -208,9 +208,6 @@ public class PlayerMovement
             // get the desired position
             float desiredPosition = isMovingToNet ? net : baseLine;
 
-            // move one step towards the desired position in the z
-            position.z += desiredPosition <= position.z ? -movementDelta : movementDelta;
-
             if (Mathf.Abs(desiredPosition - position.z) <= movementDelta)
             {
                 isAtBaseline = isMovingToBaseline;

@@ -206,7 +206,7 @@ public class TennisPlayer : MonoBehaviour
                 break;
         }
 
-        if ( Arrows.instance.gameObject.activeInHierarchy )
+        if ( Arrows.instance.gameObject.activeInHierarchy && !IsTutorial() )
         {
             Arrows.instance.showLeftArrow = state != State.Serve;
             Arrows.instance.showRightArrow = state != State.Serve;

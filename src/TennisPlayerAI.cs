@@ -377,7 +377,7 @@ public class TennisPlayerAI : MonoBehaviour
         var opponentRating = TennisCourt.instance.opponent.stats.rating;
 
         // The AI dazes itself based on the relative ratings of both players
-        var playerDazeChance = playerRating / (playerRating + opponentRating);
+        var playerDazeChance = (float)playerRating / (playerRating + opponentRating);
 
         // Make it easier to land an opponent daze. If they're at 100% chance, they're dazed 40% of the time
         var actualChance = playerDazeChance * (2f/5f);

@@ -154,27 +154,29 @@ public class TutorialScreens : MonoBehaviour
 
     public static void ShowPowerupTutorialMovementSpeed()
     {
-        // No callback is set, so one left by an earlier panel still runs when this panel is
-        // dismissed.
+        // Dismissing this panel unpauses the match.
         TutorialScreens.instance.ShowPanel(TutorialScreens.instance.powerupEnergyDrink);
+        instance.dismissalCallback = instance.UnpauseMatch;
     }
 
     public static void ShowPowerupTutorialChargeSpeed()
     {
         instance.ShowPanel(instance.powerupPowerDrink);
+        instance.dismissalCallback = instance.UnpauseMatch;
     }
 
     public static void ShowHypermodeTutorial()
     {
         instance.ShowPanel(instance.hyperMode);
-        // Dismissing the first hyper-mode panel shows the charge panel, which sets no callback of
-        // its own.
+        // Dismissing the first hyper-mode panel shows the charge panel, whose dismissal unpauses
+        // the match.
         instance.dismissalCallback = ShowSecondHypermodeTutorial;
     }
 
     public static void ShowSecondHypermodeTutorial()
     {
         instance.ShowPanel(instance.hyperModeCharge);
+        instance.dismissalCallback = instance.UnpauseMatch;
     }
 
     public static void ShowEndlessModeTutorial()
