@@ -69,6 +69,8 @@ public class GameState : MonoBehaviour
     {
         playingEndlessMode = endlessMode;
         playingSummerSlam = isSummerSlam;
+        didPlayerWin = false;
+        didFinishSeries = false;
         TennisCourt.instance.ClearMatch();
         TennisCourt.instance.InitialiseMatch(endlessMode, isSummerSlam);
         ActionCamera.instance.SetNormalCamera();
