@@ -204,6 +204,8 @@ public static class ScreenPrinter
 				sb.AppendLine("court item " + item.type + " at " + Flat(item.transform.position));
 			}
 		}
+		Light key = KeylightColourPicker.instance.targetLight;
+		sb.AppendLine("light: key " + string.Format("({0:0.00}, {1:0.00}, {2:0.00}) x{3:0.00}", key.color.r, key.color.g, key.color.b, key.intensity) + ", fog " + (RenderSettings.fog ? RenderSettings.fogStartDistance + "-" + RenderSettings.fogEndDistance : "off"));
 		sb.AppendLine("music: " + string.Join(", ", AudioController.Playing.Where(s => s.StartsWith("Music_")).OrderBy(s => s)) + (AudioController.IsMuted ? " (muted)" : ""));
 		return sb.ToString();
 	}
@@ -241,6 +243,7 @@ public static class ScreenPrinter
 			if (text != null) line += " = \"" + text.text + "\"";
 			if (button != null) line += button.interactable ? " (button)" : " (button, disabled)";
 			if (image != null) line += " fill " + image.fillAmount.ToString("0.00");
+			if (go.GetComponent<ScrollRect>() != null) line += " scrolled to " + go.GetComponent<ScrollRect>().normalizedPosition;
 			sb.AppendLine(line);
 		}
 		sb.Append(inner);

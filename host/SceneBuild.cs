@@ -513,5 +513,7 @@ public static partial class Scene
 		Add<PurchaseHandler>(services);
 
 		FillAll();
+		// The default light and fog entries are for no court (None in the inspector), not a placeholder.
+		fog.lightData[0].courtPrefab = keylight.lightData[0].courtPrefab = null;
 	}
 }

@@ -88,7 +88,7 @@ public class GameData_EndlessMode : MonoBehaviour
         // We don't refresh the final enemy from above so that retrying actually provides the player with a meaningful change
         // to actually win the game (as opposed to just hitting a better enemy but dying immediately).
 
-        if (instance.currentRetryCost < GameData.GetCoins())
+        if (instance.currentRetryCost <= GameData.GetCoins())
         {
             GameData.AdjustCoinCount(-instance.currentRetryCost);
             instance.currentRetryCost *= instance.retryCostMultiplier;

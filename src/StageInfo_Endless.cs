@@ -230,9 +230,7 @@ public class StageInfo_Endless : MonoBehaviour
     private void OnWatchAdCompleted()
     {
         OnPlayButtonPressed();
-        AudioController.Stop("Music_Main");
-        AudioController.Stop("Music_MainND");
-        AudioController.Play("Music_End");
+        GameData_EndlessMode.DidRetryWithVideo();
     }
 
     public void OnChangeCharacterButtonPressed()

@@ -442,7 +442,7 @@ public class TennisCourt : MonoBehaviour
 		{
 			//progress events as player can only progress if they win
 			unlocked = GameData.CompleteEvent(currentEvent);
-		} else
+		} else if (!playerWins)
         {
             TenjinHandler.DeathMilstones();
         }
