@@ -208,6 +208,8 @@ public static class ScreenPrinter
 		}
 		sb.AppendLine("sounds: " + string.Join(", ", AudioController.Played.Skip(soundsShown).GroupBy(s => s).Select(g => g.Count() > 1 ? g.Key + " x" + g.Count() : g.Key)));
 		soundsShown = AudioController.Played.Count;
+		Light key = KeylightColourPicker.instance.targetLight;
+		sb.AppendLine("light: key " + string.Format("({0:0.00}, {1:0.00}, {2:0.00}) x{3:0.00}", key.color.r, key.color.g, key.color.b, key.intensity) + ", fog " + (RenderSettings.fog ? RenderSettings.fogStartDistance + "-" + RenderSettings.fogEndDistance : "off"));
 		sb.AppendLine("music: " + string.Join(", ", AudioController.Playing.Where(s => s.StartsWith("Music_")).OrderBy(s => s)) + (AudioController.IsMuted ? " (muted)" : ""));
 		return sb.ToString();
 	}
@@ -232,7 +234,6 @@ public static class ScreenPrinter
 			return;
 		}
 		StringBuilder inner = new StringBuilder();
-		int mark = blocks.Count;
 		foreach (Transform child in t) Walk(child, sb == null ? null : inner, depth + 1);
 		if (sb == null) return;
 		Text text = go.GetComponent<Text>();
@@ -245,6 +246,7 @@ public static class ScreenPrinter
 			if (text != null) line += " = \"" + text.text + "\"";
 			if (button != null) line += button.interactable ? " (button)" : " (button, disabled)";
 			if (image != null && image.fillAmount < 1f) line += " fill " + image.fillAmount.ToString("0.00");
+			if (go.GetComponent<ScrollRect>() != null) line += " scrolled to " + go.GetComponent<ScrollRect>().normalizedPosition;
 			sb.AppendLine(line);
 		}
 		sb.Append(inner);
