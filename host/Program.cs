@@ -83,7 +83,8 @@ public static class Commands
 				foreach (string key in w.Skip(1))
 				{
 					string s = PlayerPrefs.GetString(key, null);
-					Console.WriteLine("pref " + key + " = " + (s ?? PlayerPrefs.GetInt(key, 0).ToString()));
+					int i = PlayerPrefs.GetInt(key, int.MinValue);
+					Console.WriteLine("pref " + key + " = " + (s ?? (i == int.MinValue ? "(unset)" : i.ToString())));
 				}
 				break;
 			case "quit": Application.Quit(); break;

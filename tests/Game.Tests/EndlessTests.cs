@@ -26,7 +26,7 @@ public class EndlessTests
 			string after = output.Substring(output.IndexOf("> press Continue"));
 			Assert.Contains("Endless Mode {Advanced=2}", after);
 			Assert.Equal("1", HostSession.Pref(after, "endless_mode"));
-			Assert.Equal("0", HostSession.Pref(after, "af_dies"));
+			Assert.Equal("(unset)", HostSession.Pref(after, "af_dies"));
 			string won = after.Substring(0, after.IndexOf("> prefs"));
 			Assert.Equal(6, Regex.Matches(won, "LadderEntry").Count);
 			Assert.Contains("Ladder scrolled to (0.0, 0.2)", won);

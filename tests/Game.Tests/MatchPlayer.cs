@@ -3,9 +3,22 @@
 using System;
 using System.Globalization;
 using System.Text.RegularExpressions;
+using UnityEngine;
 
 public static class MatchPlayer
 {
+	static readonly Regex Item = new Regex(@"court item (\w+) at \(([-\d.]+), ([-\d.]+)\)");
+
+	/// <summary>Walks to the first court item shown whose type name contains kind.</summary>
+	public static Vector2? ItemOf(string screen, string kind)
+	{
+		foreach (Match m in Item.Matches(screen))
+		{
+			if (m.Groups[1].Value.Contains(kind)) return new Vector2(F(m.Groups[2]), F(m.Groups[3]));
+		}
+		return null;
+	}
+
 	public const string ToFirstEvent = "tap T; press Play; press Challenge; press Series0; press Stage0; press Play; call MainMenu_CameraResponder.Title_Out; wait 7";
 
 	static readonly Regex CourtLine = new Regex(@"court: (\w+)[^,]*, player \(([-\d.]+), ([-\d.]+)\), opponent \([^)]*\), ball (?:hidden|\(([-\d.]+), ([-\d.]+), ([-\d.]+)\))");
@@ -14,7 +27,7 @@ public static class MatchPlayer
 	static float F(Group g) { return float.Parse(g.Value, CultureInfo.InvariantCulture); }
 
 	/// <summary>Plays in steps of 0.1 s until done(screen) holds; returns that screen (null if it never did).</summary>
-	public static string PlayUntil(HostSession host, Func<string, bool> done, int maxSteps, Func<string, float?> goal = null)
+	public static string PlayUntil(HostSession host, Func<string, bool> done, int maxSteps, Func<string, Vector2?> goal = null)
 	{
 		string held = null;
 		for (int step = 0; step < maxSteps; ++step)
@@ -37,7 +50,9 @@ public static class MatchPlayer
 				host.Send("hold Left; wait 0.9; release Left");
 				continue;
 			}
-			float? x = goal != null ? goal(screen) : null;
+			Vector2? target = goal != null ? goal(screen) : null;
+			float? x = target?.x;
+			if (target != null && Math.Abs(target.Value.y - pz) > 1.5f) host.Send(target.Value.y < pz ? "tap Up" : "tap Down");
 			if (x == null && circle.Success) x = F(circle.Groups[1]);
 			string want = x == null ? null : x > px ? "Left" : "Right";
 			if (want != held)

@@ -11,7 +11,7 @@ public class StartTests
 		{
 			string output = host.Run("prefs character_unlocked_Rookie character_unlocked_Pip character_unlocked_Duke racket_unlocked_Wooden hat_unlocked_Cap iap_Coin_800; show");
 			Assert.Equal("1", HostSession.Pref(output, "character_unlocked_Pip"));
-			Assert.Equal("0", HostSession.Pref(output, "character_unlocked_Duke"));
+			Assert.Equal("(unset)", HostSession.Pref(output, "character_unlocked_Duke"));
 			Assert.Equal("1", HostSession.Pref(output, "racket_unlocked_Wooden"));
 			Assert.Equal("1", HostSession.Pref(output, "hat_unlocked_Cap"));
 			Assert.Equal("0.99", HostSession.Pref(output, "iap_Coin_800"));
