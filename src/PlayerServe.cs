@@ -196,6 +196,7 @@ public class PlayerServe
             }
             else
             {
+                GenerateServeTarget(0.8f);
                 Vector3 randomPosition = new Vector3(UnityEngine.Random.Range(-1.0f, 1.0f), 0, UnityEngine.Random.Range(-1.0f, 1.0f));
                 float accuracyRadius = serveData.accuracyCircleMaxRadius * q;
                 serveTarget = serveTarget + randomPosition * accuracyRadius;

@@ -297,7 +297,7 @@ public class TennisBall : MonoBehaviour
 					float t = ( 0.0f - previousPosition.z ) / ( currentPosition.z - previousPosition.z );
 					Vector3 hitNetPoint = Vector3.Lerp( previousPosition, currentPosition, TIME_STEP * t );
 
-					nodes[nodesUsed].Set( hitNetPoint, time + ( TIME_STEP * time ) );
+					nodes[nodesUsed].Set( hitNetPoint, time + ( TIME_STEP * t ) + timeOffset );
 					bounceIndices[bounceCount] = nodesUsed;
 					bounceCount++;
 					hitNetIndex = nodesUsed;

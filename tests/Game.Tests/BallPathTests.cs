@@ -1,0 +1,43 @@
+// The rules the match rests on, run in this process on the host's scene: the ball's path over the
+// net and a failed serve's target.
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class BallPathTests
+{
+	static readonly object scene = BuildOnce();
+
+	static object BuildOnce()
+	{
+		UnityEngine.Debug.sink = s => { };
+		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "tennis-inprocess-" + System.Guid.NewGuid().ToString("N") + ".json");
+		Scene.Build();
+		foreach (string command in MatchPlayer.ToFirstEvent.Split("; ")) Commands.Run(command);
+		return TennisCourt.instance;
+	}
+
+	[Fact]
+	public void ANetHitAfterABounceKeepsThePathTimeGoingForward()
+	{
+		TennisBall ball = ((TennisCourt)scene).ball;
+		ball.GeneratePath(new Vector3(0f, 0.5f, 11f), new Vector3(0f, 0f, 4f), 5f, 0f);
+		Assert.True(ball.hitNetIndex > ball.bounceIndices[0] && ball.bounceIndices[0] > 0);
+		for (int i = 1; i < ball.nodesUsed; ++i) Assert.True(ball.nodes[i].time >= ball.nodes[i - 1].time, "node " + i);
+	}
+
+	[Fact]
+	public void AFailedServeThatIsNoFaultGoesAroundTheServiceBox()
+	{
+		TennisPlayer player = ((TennisCourt)scene).player;
+		player.SetState(TennisPlayer.State.Serve);
+		object serve = typeof(TennisPlayer).GetField("serve", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(player);
+		serve.GetType().GetField("serveQuality", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(serve, 0.25f);
+		UnityEngine.Random.InitState(0);
+		serve.GetType().GetMethod("PerformServe").Invoke(serve, null);
+		TennisBall ball = ((TennisCourt)scene).ball;
+		Assert.Equal(-1, ball.hitNetIndex);
+		Assert.InRange(ball.nodes[ball.bounceIndices[0]].position.z, -7.5f, -3f);
+	}
+}
