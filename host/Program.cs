@@ -124,7 +124,7 @@ public static class Commands
 	/// <summary>A tap on a shown button: runs what the scene wired to its OnClick.</summary>
 	static void Press(string name)
 	{
-		GameObject button = Scene.Buttons.Keys.FirstOrDefault(b => b && b.name == name && b.activeInHierarchy && b.GetComponent<Button>().interactable);
+		GameObject button = Scene.Buttons.Keys.FirstOrDefault(b => b && b.name == name && b.activeInHierarchy && b.GetComponent<Button>().interactable && b.GetComponent<Button>().enabled);
 		if (button == null) throw new ArgumentException("no shown button named " + name);
 		foreach (Action a in Scene.Buttons[button]) a();
 		Frames(1);
@@ -243,7 +243,7 @@ public static class ScreenPrinter
 		{
 			string line = new string(' ', 2 * depth) + go.name;
 			if (text != null) line += " = \"" + text.text + "\"";
-			if (button != null) line += button.interactable ? " (button)" : " (button, disabled)";
+			if (button != null) line += button.interactable && button.enabled ? " (button)" : " (button, disabled)";
 			if (image != null && image.fillAmount < 1f) line += " fill " + image.fillAmount.ToString("0.00");
 			sb.AppendLine(line);
 		}

@@ -409,7 +409,7 @@ public static partial class Scene
 		resultsScript.nextButton = Button(results, "Next", "NEXT", resultsScript.NextPressed);
 		resultsScript.continueButton = Button(results, "Continue", "CONTINUE", resultsScript.ExitPressed);
 		resultsScript.loseButtonRestart = Button(results, "Restart", "RESTART", resultsScript.RestartPressed, Hide(resultsScript));
-		resultsScript.loseButtonExit = Button(results, "Exit", "EXIT", resultsScript.ExitPressed_LoseScreen, Hide(resultsScript));
+		resultsScript.loseButtonExit = Button(results, "Exit", "EXIT", resultsScript.ExitPressed_LoseScreen);
 		resultsScript.loseButtonContinue = Button(results, "ContinueEndless", "CONTINUE", resultsScript.ExitPressed);
 		resultsScript.claimPrizeNode = Go("claimPrizeNode", results, true);
 		Add<Animator>(resultsScript.claimPrizeNode);
@@ -419,19 +419,24 @@ public static partial class Scene
 		resultsScript.progressBarExp = expBar;
 		BitBox_ProgressBar coinBar = Add<BitBox_ProgressBar>(results, "CoinBar");
 		coinBar.bitboxUnlockCosts = new List<int> { bitboxStoreScript.commonPurchaseCost, bitboxStoreScript.rarePurchaseCost, bitboxStoreScript.epicPurchaseCost };
-		coinBar.barData = Enumerable.Range(0, 3).Select(i => new BitBox_ProgressBar.BarData { parentNode = Go("Bar" + i, coinBar.gameObject, true) }).ToList();
+		coinBar.barData = Enumerable.Range(0, 3).Select(i => { GameObject bar = Go("Bar" + i, coinBar.gameObject, true); return new BitBox_ProgressBar.BarData { parentNode = bar, fillImage = Add<Image>(bar, "fillImage"), barText = Add<Text>(bar, "barText") }; }).ToList();
 		resultsScript.progressBarCoins = coinBar;
 		BitBox_UnlockPanel unlockPanel = Add<BitBox_UnlockPanel>(results, "BitboxUnlock");
 		unlockPanel.bitBoxOpen = bitboxOpenScript;
 		unlockPanel.bitBoxStore = bitboxStoreScript;
 		unlockPanel.resultsScreen = resultsScript;
-		unlockPanel.qualityNodes = new[] { "Common", "Rare", "Epic" }.Select(q => { GameObject n = Go(q, unlockPanel.gameObject, true); Label(n, "Label", q.ToUpperInvariant()); return n; }).ToList();
-		Button(unlockPanel.gameObject, "OpenBitBox", "BITBOX", unlockPanel.UnlockPressed);
+		unlockPanel.qualityNodes = new[] { "Common", "Rare", "Epic" }.Select(q => { GameObject n = Go(q, unlockPanel.gameObject, true); Button(n, "OpenBitBox", q.ToUpperInvariant() + " BITBOX", unlockPanel.UnlockPressed); return n; }).ToList();
 		resultsScript.bitboxUnlockPanel = unlockPanel;
 		resultsScript.watchVideoUnlocked = Go("watchVideoUnlocked", results, true);
 		Button(resultsScript.watchVideoUnlocked, "WatchVideo", "WATCH VIDEO", resultsScript.WatchAdvertisement);
+		resultsScript.watchVideoLocked = Go("watchVideoLocked", results, true);
+		resultsScript.bitboxUnlockPanelLocked = Go("bitboxUnlockPanelLocked", results, true);
+		resultsScript.loseButtonRestartCoins = Go("loseButtonRestartCoins", results, true);
+		// Shown by the results code when their turn comes.
+		foreach (GameObject go in new[] { resultsScript.loseButtonRestart, resultsScript.loseButtonExit, resultsScript.loseButtonContinue, resultsScript.loseButtonRestartCoins, unlockPanel.gameObject, resultsScript.bitboxUnlockPanelLocked, resultsScript.watchVideoUnlocked, resultsScript.watchVideoLocked }) go.SetActive(false);
 		levelUpScript.characterHolder = Go("characterHolder", levelUp, true);
 		Label(levelUp, "Title", "LEVEL UP!");
+		Button(levelUp, "Continue", "CONTINUE", levelUpScript.Close);
 
 		// ---- shop
 		charSelectScript.characterSelect3D = charSelect3DScript;
@@ -507,7 +512,7 @@ public static partial class Scene
 			if (f.Name == "popup") continue;
 			Add<Text>(panel, "Label").text = f.Name;
 			GameObject okay = Button(panel, "OK", "OK", Hide(panel.GetComponent<Panel>()), tutorialScript.OnOkayButtonPressed);
-			if (f.Name == "rateUs") OnClick(Button(panel, "Rate", "RATE US", Add<RateUs>(panel).OpenAppStore, Hide(panel.GetComponent<Panel>())));
+			if (f.Name == "rateUs") Button(panel, "Rate", "RATE US", Add<RateUs>(panel).OpenAppStore, Hide(panel.GetComponent<Panel>()));
 		}
 		tutorialScript.popupText = Add<Text>(tutorialScript.popup, "Text");
 		Add<LocalisationStringFinder>(tutorialScript.popupText.gameObject);

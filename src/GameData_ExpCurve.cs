@@ -39,7 +39,7 @@ public class GameData_ExpCurve : MonoBehaviour
             }
         }
 
-        return maxLevel;
+        return maxLevel - 1;
     }
 
     public static int ExpRequiredForLevel(int level)

@@ -89,7 +89,8 @@ public class LevelUp_ProgressBar : MonoBehaviour
             fillImage.fillAmount = 1f;
             barText.text = "MAX";
             lvlText.text = "Lvl." + GameData_ExpCurve.MaxLevel(characterQuality);
-            completionCallback();
+            if (isAnimating)
+                completionCallback();
             isAnimating = false;
         }
         else

@@ -46,6 +46,7 @@ public class LevelUp_Screen : MonoBehaviour
 
 	public void Show(LevelUpCallback cb, int startExp, int endExp)
 	{
+		callback = cb;
 		gameObject.SetActive(true);
 		// The object is activated before its panel's on-transition is run.
 		GetComponent<Panel>().Transition(GetComponent<Panel>().defaultOnTransition);
@@ -62,6 +63,15 @@ public class LevelUp_Screen : MonoBehaviour
 		// The logo camera is switched on because the character copy is moved onto its layer;
 		// without it the character would not appear.
 		ActionCamera.instance.logoCamera.SetActive(true);
+	}
+
+	/// <summary>
+	/// The continue button: closes the screen and calls back the caller of Show.
+	/// </summary>
+	public void Close()
+	{
+		GetComponent<Panel>().Transition(GetComponent<Panel>().defaultOffTransition);
+		callback();
 	}
 
 	//------------------------------------
