@@ -74,7 +74,7 @@ public class AfterMatchTests
 			Assert.DoesNotContain("Canvas/Results]", screens[2]);
 			Assert.Contains("[UI_Container/Canvas/StageSelect] (On)", screens[3]);
 			Assert.Contains("Stage1 (button, disabled)", screens[3]);
-			Assert.Equal("0", HostSession.Pref(output, "series_event_unlocked"));
+			Assert.Equal("(unset)", HostSession.Pref(output, "series_event_unlocked"));
 		}
 	}
 
@@ -119,7 +119,7 @@ public class AfterMatchTests
 			Assert.Contains("Stage1 (button)\n", screens[4]);
 			Assert.Equal("1", HostSession.Pref(output, "Wimbledon_series_event_unlocked"));
 			Assert.Equal("1", HostSession.Pref(output, "Wimbledon_current_event"));
-			Assert.Equal("0", HostSession.Pref(output, "series_event_unlocked"));
+			Assert.Equal("(unset)", HostSession.Pref(output, "series_event_unlocked"));
 		}
 	}
 
