@@ -22,6 +22,7 @@ public static class Program
 		for (int i = 0; i + 1 < args.Length; ++i)
 		{
 			if (args[i] == "--prefs") prefs = args[i + 1];
+			if (args[i] == "--seed") UnityEngine.Random.InitState(int.Parse(args[i + 1]));
 		}
 		PlayerPrefs.FilePath = prefs;
 		Debug.sink = Console.WriteLine;

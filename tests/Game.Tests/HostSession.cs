@@ -17,7 +17,7 @@ public sealed class HostSession : IDisposable
 	Process Start()
 	{
 		string host = Path.Combine(AppContext.BaseDirectory, "Host.dll");
-		ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + host + "\" --prefs \"" + PrefsFile + "\"")
+		ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + host + "\" --seed 1 --prefs \"" + PrefsFile + "\"")
 		{
 			RedirectStandardInput = true,
 			RedirectStandardOutput = true,

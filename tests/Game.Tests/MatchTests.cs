@@ -31,11 +31,11 @@ public class MatchTests
 	{
 		using (HostSession host = new HostSession())
 		{
-			host.Send(MatchPlayer.ToFirstEvent + "; hold Left; wait 0.9; release Left; wait 0.7");
-			float before = PlayerZ(host.Send("tap Up"));
-			float after = PlayerZ(host.Send("wait 1"));
-			// Ronny Rookie's speed is 5.9 m/s (power 6 between 5 and 20 m/s), his net multiplier 1.
-			Assert.InRange(before - after, 5f, 6.5f);
+			host.Send("press Play; call MainMenu_CameraResponder.Title_Out; wait 5.5; press OK; hold Left; wait 2; release Left; hold Right; wait 3; release Right");
+			float before = PlayerZ(host.Send("press OK"));
+			float after = PlayerZ(host.Send("tap Up; wait 1"));
+			// Ronny Rookie runs 5.9 m/s (power 6 between 5 and 20 m/s), his net multiplier is 1.
+			Assert.InRange(before - after, 5.5f, 6.5f);
 		}
 	}
 
