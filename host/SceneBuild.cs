@@ -15,9 +15,10 @@ public static partial class Scene
 	public static void Build()
 	{
 		Engine.LoadScene(BuildObjects);
-		// One frame, as a loaded scene runs Start; then the screens that begin hidden are hidden.
+		// One frame, as a loaded scene runs Start; then the screens that begin hidden are hidden (the
+		// coin store hides itself after half a second).
 		Engine.Step();
-		foreach (GameObject go in All().Where(g => g.GetComponent<Panel>() != null && !new[] { "MainMenu", "HUD", "ScoreBoard", "Announcements", "PowerUpVignette", "Arrows" }.Contains(g.name)))
+		foreach (GameObject go in All().Where(g => g.GetComponent<Panel>() != null && !new[] { "MainMenu", "HUD", "ScoreBoard", "Announcements", "PowerUpVignette", "Arrows", "CoinStore" }.Contains(g.name)))
 		{
 			go.SetActive(false);
 		}
@@ -492,7 +493,7 @@ public static partial class Scene
 			GameObject pack = Button(coinStore, "Pack" + index, null, () => coinStoreScript.OnIAPButtonPressed(index));
 			coinStoreScript.buttons.Add(new CoinStore.IAPButton { iapPurchaseID = id, coinsAwarded = coins, textPurchasePrice = Add<Text>(pack, "Price"), textCoinsAwarded = Add<Text>(pack, "Coins") });
 		}
-		Button(coinStore, "Back", "BACK", Hide(coinStoreScript));
+		Button(coinStore, "Close", "BACK", coinStoreScript.OnExitCoinStore, Hide(coinStoreScript));
 		coinDisplay.characterSelect2D = charSelectScript;
 		coinDisplay.button = Button(currency, "CoinButton", null, coinDisplay.OnEnterCoinStore, Show(coinStoreScript)).GetComponent<Button>();
 

@@ -39,6 +39,7 @@ public class BitBox_UnlockPanel : MonoBehaviour
         {
             qualityNodes[i].SetActive(false);
         }
+        quality = -1;
 
         gameObject.SetActive(true);
     }

@@ -404,7 +404,7 @@ public class CharacterSelect2D : MonoBehaviour
 		{
 			if (hatCarouselItems[i].currentHat == characterSelect3D.currentHat)
 			{
-				scrollRect.normalizedPosition = new Vector2((i + 0.5f) / hatCarouselItems.Count, 0);
+				scrollRect.normalizedPosition = new Vector2((i + 1.5f) / (hatCarouselItems.Count + 1), 0);
 				scrollRect.velocity = Vector2.zero;
 				currentCarouselItem = hatCarouselItems[i];
 				SetHat(characterSelect3D.currentHat);
@@ -621,6 +621,7 @@ public class CharacterSelect2D : MonoBehaviour
 	{
 		equipButton.SetActive(owned && !isEquipped && !autoEquipItems);
 		isEquippedButton.SetActive(owned && isEquipped && !autoEquipItems);
+		buyButton.SetActive(!owned);
 		buyButtonText.text = price;
 		buyButton.GetComponent<Button>().interactable = price != string.Empty;
 	}

@@ -60,7 +60,7 @@ public class CoinStore : MonoBehaviour
     }
 
     // Exit the coin store and set input state
-    void OnExitCoinStore()
+    public void OnExitCoinStore()
     {
         coinDisplay.OnExitCoinStore();
 
