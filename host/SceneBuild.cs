@@ -14,6 +14,8 @@ public static partial class Scene
 
 	public static void Build()
 	{
+		Buttons.Clear();
+		made.Clear();
 		Engine.LoadScene(BuildObjects);
 		// One frame, as a loaded scene runs Start; then the screens that begin hidden are hidden (the
 		// coin store hides itself after half a second).

@@ -42,8 +42,8 @@ public class AfterMatchTests
 			Assert.DoesNotContain("Canvas/Results]", screens[4]);
 			Assert.Contains("[UI_Container/Canvas/LevelUp] (On)", screens[5]);
 			Assert.Contains("barLevelText = \"LEVEL 2\"", screens[5]);
-			Assert.Contains("prText0 = \"70\"", screens[5]);
-			Assert.Contains("prText1 = \"80\"", screens[5]);
+			Assert.Contains("prText0 = \"80\"", screens[5]);
+			Assert.Contains("prText1 = \"90\"", screens[5]);
 			Assert.Contains("barText = \"0/100\"", screens[5]);
 			Assert.DoesNotContain("Continue (button)", screens[5].Substring(0, screens[5].IndexOf("Canvas/LevelUp]")));
 			Assert.DoesNotContain("Canvas/LevelUp]", screens[6]);

@@ -214,6 +214,8 @@ public class ShopTests
 	public void AnOfferPaidEarlierIsReDeliveredByTheStoreAtStart()
 	{
 		PlayerPrefs.FilePath = null;
+		// A fresh start of the store: another test of this process may have started one already.
+		typeof(PurchaseHandler).GetField("storeController", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		StandInStore.Owned.Add("fpp");
 		try { Scene.Build(); }
 		finally { StandInStore.Owned.Clear(); }
