@@ -164,4 +164,18 @@ public class MatchTests
 			Assert.Equal("1000", HostSession.Pref(menu, "coins"));
 		}
 	}
+
+	[Fact]
+	public void AHeldScreenHalfServesAndAnUpwardSwipeGoesToTheNet()
+	{
+		using (HostSession host = new HostSession())
+		{
+			host.Send(MatchPlayer.ToFirstEvent);
+			string served = host.Send("touch down 1 200 200; wait 0.9; touch up 1; wait 0.7");
+			Assert.Contains("Char_Rookie_Serve", served);
+			float before = PlayerZ(served);
+			float after = PlayerZ(host.Send("touch down 2 200 200; touch move 2 200 350; touch up 2; wait 1"));
+			Assert.True(before - after > 4f, before + " -> " + after);
+		}
+	}
 }
