@@ -7,7 +7,6 @@ namespace UnityEngine.SocialPlatforms
 	public interface ILocalUser
 	{
 		void Authenticate(Action<bool> callback);
-		bool authenticated { get; }
 	}
 }
 
@@ -17,7 +16,6 @@ namespace UnityEngine
 	{
 		class NoAccount : SocialPlatforms.ILocalUser
 		{
-			public bool authenticated { get { return false; } }
 
 			public void Authenticate(Action<bool> callback)
 			{
