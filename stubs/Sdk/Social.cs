@@ -16,7 +16,6 @@ namespace UnityEngine
 	{
 		class NoAccount : SocialPlatforms.ILocalUser
 		{
-
 			public void Authenticate(Action<bool> callback)
 			{
 				Debug.Log("[sign-in] no account on this machine: not signed in");
