@@ -402,7 +402,6 @@ public static partial class Scene
 		Button(endless2D, "ChangeCharacter", "CHARACTERS", endlessScript.OnChangeCharacterButtonPressed);
 
 		// ---- match screens
-		pauseScript.GetComponent<Panel>();
 		vsScript.playerName = Add<Text>(vs, "playerName");
 		Label(vs, "Label", "VS");
 		resultsScript.bitboxOpen = bitboxOpenScript;
@@ -514,7 +513,7 @@ public static partial class Scene
 			f.SetValue(tutorialScript, panel);
 			if (f.Name == "popup") continue;
 			Add<Text>(panel, "Label").text = f.Name;
-			GameObject okay = Button(panel, "OK", "OK", Hide(panel.GetComponent<Panel>()), tutorialScript.OnOkayButtonPressed);
+			Button(panel, "OK", "OK", Hide(panel.GetComponent<Panel>()), tutorialScript.OnOkayButtonPressed);
 			if (f.Name == "rateUs") Button(panel, "Rate", "RATE US", Add<RateUs>(panel).OpenAppStore, Hide(panel.GetComponent<Panel>()));
 		}
 		tutorialScript.popupText = Add<Text>(tutorialScript.popup, "Text");
