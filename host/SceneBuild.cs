@@ -27,6 +27,39 @@ public static partial class Scene
 		HUD.instance.Hide();
 	}
 
+	/// <summary>A level select's series buttons (under the handler it returns) and its back button.</summary>
+	static GameObject SeriesButtons(GameObject screen, int count, bool summerSlam, Component levelScreen, Component stageScreen, Action<GameObject> onSeriesSelected, Component modeSelect)
+	{
+		GameObject handler = Go("Series", screen, true);
+		for (int i = 0; i < count; ++i)
+		{
+			LevelSelectButton b = Add<LevelSelectButton>(Button(handler, "Series" + i, null));
+			b.summerSlam = summerSlam;
+			b.animator = Add<Animator>(b.gameObject);
+			OnClick(b.gameObject, Hide(levelScreen), Show(stageScreen), () => onSeriesSelected(b.gameObject));
+		}
+		Button(screen, "Back", "BACK", Hide(levelScreen), Show(modeSelect));
+		return handler;
+	}
+
+	/// <summary>A stage select's five stage buttons (under the handler it returns) and its back button.</summary>
+	static GameObject StageButtons(GameObject screen, Action hideWithSound, Action<GameObject> onStageSelected, Component levelScreen)
+	{
+		GameObject handler = Go("Stages", screen, true);
+		for (int i = 0; i < 5; ++i)
+		{
+			StageSelectButton b = Add<StageSelectButton>(Button(handler, "Stage" + i, null));
+			b.contentAnimator = Add<Animator>(b.gameObject);
+			b.courtImages = Go("courtImages", b.gameObject, true);
+			foreach (string word in new[] { "Bouncy", "Farm", "Forest", "Orange", "SciFi", "Snow", "Volcano" }) Go(word, b.courtImages, true);
+			b.lockedNodePR = Go("lockedNodePR", b.gameObject, true);
+			b.lockedNodePR.SetActive(false);
+			OnClick(b.gameObject, Hide(screen.GetComponent<Panel>()), () => onStageSelected(b.gameObject));
+		}
+		Button(screen, "Back", "BACK", hideWithSound, Show(levelScreen));
+		return handler;
+	}
+
 	static void BuildObjects()
 	{
 		// ---------------------------------------------------------------- services
@@ -313,65 +346,15 @@ public static partial class Scene
 		Button(lowPR, "OK", "OK", Hide(lowPR.GetComponent<Panel>()));
 
 		// ---- level, stage and stage info (challenge and Summer Slam)
-		foreach ((GameObject screen, bool ss) in new[] { (levelSelect, false), (levelSelectSS, true) })
-		{
-			GameObject handler = Go("Series", screen, true);
-			int count = ss ? 2 : 3;
-			for (int i = 0; i < count; ++i)
-			{
-				LevelSelectButton b = Add<LevelSelectButton>(Button(handler, "Series" + i, null));
-				b.summerSlam = ss;
-				b.animator = Add<Animator>(b.gameObject);
-			}
-			if (ss)
-			{
-				levelSelectSSScript.seriesHandler = handler;
-				levelSelectSSScript.stageSelect = stageSelectSSScript;
-				Button(screen, "Back", "BACK", Hide(levelSelectSSScript), Show(modeSelectScript));
-				foreach (LevelSelectButton b in handler.GetComponentsInChildren<LevelSelectButton>(true))
-					OnClick(b.gameObject, Hide(levelSelectSSScript), Show(stageSelectSSScript), () => levelSelectSSScript.OnSeriesSelected(b.gameObject));
-			}
-			else
-			{
-				levelSelectScript.seriesHandler = handler;
-				levelSelectScript.stageSelect = stageSelectScript;
-				Button(screen, "Back", "BACK", Hide(levelSelectScript), Show(modeSelectScript));
-				foreach (LevelSelectButton b in handler.GetComponentsInChildren<LevelSelectButton>(true))
-					OnClick(b.gameObject, Hide(levelSelectScript), Show(stageSelectScript), () => levelSelectScript.OnSeriesSelected(b.gameObject));
-			}
-		}
-		foreach ((GameObject screen, bool ss) in new[] { (stageSelect, false), (stageSelectSS, true) })
-		{
-			GameObject handler = Go("Stages", screen, true);
-			for (int i = 0; i < 5; ++i)
-			{
-				StageSelectButton b = Add<StageSelectButton>(Button(handler, "Stage" + i, null));
-				b.contentAnimator = Add<Animator>(b.gameObject);
-				b.courtImages = Go("courtImages", b.gameObject, true);
-				foreach (string word in new[] { "Bouncy", "Farm", "Forest", "Orange", "SciFi", "Snow", "Volcano" }) Go(word, b.courtImages, true);
-				b.lockedNodePR = Go("lockedNodePR", b.gameObject, true);
-				b.lockedNodePR.SetActive(false);
-				GameObject button = b.gameObject;
-				if (ss) OnClick(button, Hide(stageSelectSSScript), () => stageSelectSSScript.OnStageSelected(button));
-				else OnClick(button, Hide(stageSelectScript), () => stageSelectScript.OnStageSelected(button));
-			}
-			if (ss)
-			{
-				stageSelectSSScript.stageHandler = handler;
-				stageSelectSSScript.stageInfoScreen = stageInfoScript;
-				stageSelectSSScript.endlessMode = endlessScript;
-				stageSelectSSScript.fpp = fppScript;
-				Button(screen, "Back", "BACK", stageSelectSSScript.Hide, Show(levelSelectSSScript));
-			}
-			else
-			{
-				stageSelectScript.stageHandler = handler;
-				stageSelectScript.stageInfoScreen = stageInfoScript;
-				stageSelectScript.endlessMode = endlessScript;
-				stageSelectScript.fpp = fppScript;
-				Button(screen, "Back", "BACK", stageSelectScript.Hide, Show(levelSelectScript));
-			}
-		}
+		levelSelectScript.seriesHandler = SeriesButtons(levelSelect, 3, false, levelSelectScript, stageSelectScript, levelSelectScript.OnSeriesSelected, modeSelectScript);
+		levelSelectScript.stageSelect = stageSelectScript;
+		levelSelectSSScript.seriesHandler = SeriesButtons(levelSelectSS, 2, true, levelSelectSSScript, stageSelectSSScript, levelSelectSSScript.OnSeriesSelected, modeSelectScript);
+		levelSelectSSScript.stageSelect = stageSelectSSScript;
+		stageSelectScript.stageHandler = StageButtons(stageSelect, stageSelectScript.Hide, stageSelectScript.OnStageSelected, levelSelectScript);
+		stageSelectSSScript.stageHandler = StageButtons(stageSelectSS, stageSelectSSScript.Hide, stageSelectSSScript.OnStageSelected, levelSelectSSScript);
+		stageSelectScript.stageInfoScreen = stageSelectSSScript.stageInfoScreen = stageInfoScript;
+		stageSelectScript.endlessMode = stageSelectSSScript.endlessMode = endlessScript;
+		stageSelectScript.fpp = stageSelectSSScript.fpp = fppScript;
 		stageInfoScript.stageInfo2D = stageInfo2D;
 		stageInfoScript.playButton = Button(stageInfo2D, "Play", "PLAY", stageInfoScript.OnPlayPressed);
 		Add<PlayAudio>(stageInfoScript.playButton);
