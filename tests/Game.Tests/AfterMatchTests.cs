@@ -39,6 +39,8 @@ public class AfterMatchTests
 			Assert.Contains("Tutorials/prEquipment", screens[3]);
 			Assert.Contains("[UI_Container/Canvas_CharSelect/CharacterSelect] (On)", screens[4]);
 			Assert.Contains("tutorialArrow", screens[4]);
+			// The hat tutorial centres and wears the hat just won (the carousel counts its no-hat tile).
+			Assert.Contains("nameText = \"SWEATBAND\"", screens[4]);
 			Assert.DoesNotContain("Canvas/Results]", screens[4]);
 			Assert.Contains("[UI_Container/Canvas/LevelUp] (On)", screens[5]);
 			Assert.Contains("barLevelText = \"LEVEL 2\"", screens[5]);

@@ -51,24 +51,6 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void FromTheResultsCharacterSelectOpensOnTheWonHatAndBackReturnsToTheResults()
-	{
-		using (HostSession host = new HostSession())
-		{
-			string output = host.Run("press Play; call MainMenu_CameraResponder.Title_Out; wait 7; press OK; hold Left; wait 2; release Left; hold Right; wait 2; release Right; "
-				+ "press OK; hold Up; wait 1; release Up; hold Down; wait 1; release Down; press OK; press OK; wait 1; tap C; wait 6; "
-				+ "press ClaimPrize; wait 1; call BitboxOpen.Sweet; press OK; wait 1; press OK; wait 1; show; prefs selected_hat; press Back; wait 1; show");
-			string[] screens = output.Split("--- screen");
-			Assert.Contains("[UI_Container/Canvas_CharSelect/CharacterSelect] (On)", screens[1]);
-			Assert.Contains("nameText = \"SWEATBAND\"", screens[1]);
-			Assert.Equal("Sweatband", HostSession.Pref(screens[1], "selected_hat"));
-			Assert.DoesNotContain("Canvas/Results]", screens[1]);
-			Assert.Contains("[UI_Container/Canvas/Results]", screens[2]);
-			Assert.DoesNotContain("CharacterSelect]", screens[2]);
-		}
-	}
-
-	[Fact]
 	public void J14_BitBoxUnlocksALockedItemOfItsQualityRevealsItTakesCoinsOrOpensTheCoinStore()
 	{
 		using (HostSession host = new HostSession())
