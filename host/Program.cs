@@ -123,12 +123,12 @@ public static class Commands
 		}
 	}
 
-	/// <summary>A tap on a shown button: runs what the scene wired to its OnClick.</summary>
+	/// <summary>A tap on a shown button: in a frame's Update, as the event system does, runs what the scene wired to its OnClick.</summary>
 	static void Press(string name)
 	{
 		GameObject button = Scene.Buttons.Keys.FirstOrDefault(b => b && b.name == name && b.activeInHierarchy && b.GetComponent<Button>().interactable && b.GetComponent<Button>().enabled);
 		if (button == null) throw new ArgumentException("no shown button named " + name);
-		foreach (Action a in Scene.Buttons[button]) a();
+		Engine.Step(() => { foreach (Action a in Scene.Buttons[button]) a(); });
 		Frames(1);
 	}
 

@@ -130,7 +130,7 @@ public static partial class Scene
 		actionCamera.menuCamera = Go("MenuCamera", cameras);
 		Add<Camera>(actionCamera.menuCamera);
 		actionCamera.actionCameraAnimatorMenu = Add<Animator>(actionCamera.menuCamera);
-		Add<MainMenu_CameraResponder>(actionCamera.menuCamera);
+		actionCamera.actionCameraAnimatorMenu.clips["Title_Out"] = (null, Add<MainMenu_CameraResponder>(actionCamera.menuCamera).Title_Out);
 		actionCamera.uiCamera = Go("UICamera", cameras);
 		Add<Camera>(actionCamera.uiCamera);
 		actionCamera.uiCameraCharSelect = Go("UICameraCharSelect", cameras);
@@ -391,11 +391,19 @@ public static partial class Scene
 		resultsScript.characterSelect = charSelectScript;
 		resultsScript.characterSelect3D = charSelect3DScript;
 		resultsScript.levelUpScreen = levelUpScript;
-		resultsScript.nextButton = Button(results, "Next", "NEXT", resultsScript.NextPressed);
+		// The win and lose parts the results animator shows by turns (each Text field is in one of them).
+		GameObject winPart = Go("Win", results, true), losePart = Go("Lose", results, true);
+		foreach (FieldInfo f in typeof(Results_Screen).GetFields().Where(f => f.FieldType == typeof(Text))) f.SetValue(resultsScript, Add<Text>(f.Name.StartsWith("win") ? winPart : losePart, f.Name));
+		Animator resultsAnimator = results.GetComponent<Animator>();
+		resultsAnimator.clips["Win"] = (() => { winPart.SetActive(true); losePart.SetActive(false); }, null);
+		resultsAnimator.clips["Lose"] = (() => { winPart.SetActive(false); losePart.SetActive(true); }, null);
+		resultsAnimator.clips["Win_Off"] = (() => winPart.SetActive(false), null);
+		resultsAnimator.clips["Off_Idle"] = (() => results.SetActive(false), null);
+		resultsScript.nextButton = Button(winPart, "Next", "NEXT", () => resultsAnimator.Play("Win_Off"), resultsScript.NextPressed);
 		resultsScript.continueButton = Button(results, "Continue", "CONTINUE", resultsScript.ExitPressed);
-		resultsScript.loseButtonRestart = Button(results, "Restart", "RESTART", resultsScript.RestartPressed, Hide(resultsScript));
-		resultsScript.loseButtonExit = Button(results, "Exit", "EXIT", resultsScript.ExitPressed_LoseScreen);
-		resultsScript.loseButtonContinue = Button(results, "ContinueEndless", "CONTINUE", resultsScript.ExitPressed);
+		resultsScript.loseButtonRestart = Button(losePart, "Restart", "RESTART", resultsScript.RestartPressed, Hide(resultsScript));
+		resultsScript.loseButtonExit = Button(losePart, "Exit", "EXIT", resultsScript.ExitPressed_LoseScreen);
+		resultsScript.loseButtonContinue = Button(losePart, "ContinueEndless", "CONTINUE", resultsScript.ExitPressed);
 		resultsScript.claimPrizeNode = Go("claimPrizeNode", results, true);
 		Add<Animator>(resultsScript.claimPrizeNode);
 		Button(resultsScript.claimPrizeNode, "ClaimPrize", "CLAIM PRIZE", resultsScript.ClaimPrizePressed);
@@ -416,7 +424,7 @@ public static partial class Scene
 		Button(resultsScript.watchVideoUnlocked, "WatchVideo", "WATCH VIDEO", resultsScript.WatchAdvertisement);
 		resultsScript.watchVideoLocked = Go("watchVideoLocked", results, true);
 		resultsScript.bitboxUnlockPanelLocked = Go("bitboxUnlockPanelLocked", results, true);
-		resultsScript.loseButtonRestartCoins = Go("loseButtonRestartCoins", results, true);
+		resultsScript.loseButtonRestartCoins = Go("loseButtonRestartCoins", losePart, true);
 		// Shown by the results code when their turn comes.
 		foreach (GameObject go in new[] { resultsScript.loseButtonRestart, resultsScript.loseButtonExit, resultsScript.loseButtonContinue, resultsScript.loseButtonRestartCoins, unlockPanel.gameObject, resultsScript.bitboxUnlockPanelLocked, resultsScript.watchVideoUnlocked, resultsScript.watchVideoLocked }) go.SetActive(false);
 		levelUpScript.characterHolder = Go("characterHolder", levelUp, true);
@@ -471,6 +479,7 @@ public static partial class Scene
 		bitboxStoreScript.epicButtonText = Add<Text>(bitboxStoreScript.epicButton.gameObject, "Price");
 		Button(bitboxStore, "Back", "BACK", Hide(bitboxStoreScript), Show(modeSelectScript));
 		bitboxOpenScript.logoCamera = actionCamera.logoCamera = Go("LogoCamera", cameras);
+		bitboxOpen.GetComponent<Animator>().clips["On"] = (null, () => { bitboxOpen.SetActive(false); bitboxOpenScript.Sweet(); });
 		Add<Camera>(actionCamera.logoCamera);
 		coinStoreScript.coinDisplay = coinDisplay;
 		coinStoreScript.characterSelect = charSelectScript;

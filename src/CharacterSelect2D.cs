@@ -400,6 +400,12 @@ public class CharacterSelect2D : MonoBehaviour
 	IEnumerator SnapCarouselToHat()
 	{
 		yield return new WaitForEndOfFrame();
+		if (characterSelect3D.currentHat == null)
+		{
+			scrollRect.normalizedPosition = new Vector2(0.5f / (hatCarouselItems.Count + 1), 0);
+			scrollRect.velocity = Vector2.zero;
+			currentCarouselItem = nullCarouselItem;
+		}
 		for (int i = 0; i < hatCarouselItems.Count; i++)
 		{
 			if (hatCarouselItems[i].currentHat == characterSelect3D.currentHat)

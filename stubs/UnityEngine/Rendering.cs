@@ -1,7 +1,9 @@
 // Stand-ins for rendering, animation and audio-visual components: they hold their values and draw
 // nothing. Animator remembers triggers, floats and its state, whose time grows with the frames since
-// it was entered (each clip is a 1 s placeholder). Camera projects with real math; particle systems
+// it was entered (each clip is a 1 s placeholder). The scene gives a state the clip's work: what
+// entering it (by Play or a trigger of its name) shows or hides, and the animation event its end calls. Camera projects with real math; particle systems
 // report playing until their duration has passed. GUI.Button answers a click inside its rect.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -20,6 +22,9 @@ namespace UnityEngine
 		public readonly List<string> triggers = new List<string>();
 		public readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 		public string state { get; private set; } = string.Empty;
+		public readonly Dictionary<string, (Action entered, Action ended)> clips = new Dictionary<string, (Action, Action)>();
+		static readonly List<Animator> running = new List<Animator>();
+		Action clipEnd;
 		float baseTime;
 		float baseNormalizedTime;
 		float animationSpeed = 1f;
@@ -47,7 +52,11 @@ namespace UnityEngine
 			set { Fold(); base.enabled = value; }
 		}
 
-		public void SetTrigger(string name) { triggers.Add(name); }
+		public void SetTrigger(string name)
+		{
+			triggers.Add(name);
+			if (clips.ContainsKey(name)) Play(name);
+		}
 		public void SetFloat(string name, float value) { floats[name] = value; }
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
@@ -55,6 +64,26 @@ namespace UnityEngine
 			state = stateName;
 			baseNormalizedTime = normalizedTime;
 			baseTime = Time.time;
+			clipEnd = null;
+			running.Remove(this);
+			if (!clips.TryGetValue(stateName, out (Action entered, Action ended) clip)) return;
+			clip.entered?.Invoke();
+			clipEnd = clip.ended;
+			if (clipEnd != null) running.Add(this);
+		}
+
+		/// <summary>Calls the end event of each clip that has played through (after the frame's updates).</summary>
+		internal static void EndClips()
+		{
+			foreach (Animator a in running.ToArray())
+			{
+				// 60 frames of float time sum to just under 1 s.
+				if (!a.isActiveAndEnabled || a.NormalizedTime < 0.999f) continue;
+				running.Remove(a);
+				Action ended = a.clipEnd;
+				a.clipEnd = null;
+				ended();
+			}
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

@@ -9,16 +9,16 @@ using Xunit;
 public class AfterMatchTests
 {
 	/// <summary>The first match as a new user plays it: the movement and serve tutorials, then C wins it.</summary>
-	const string FirstMatch = "press Play; call MainMenu_CameraResponder.Title_Out; wait 7; press OK; hold Left; wait 2; release Left; hold Right; wait 3; release Right; "
+	const string FirstMatch = "press Play; wait 8; press OK; hold Left; wait 2; release Left; hold Right; wait 3; release Right; "
 		+ "press OK; tap Up; wait 2; tap Down; wait 2; press OK; press OK; wait 1; tap C; wait 6";
 
 	/// <summary>Plays the stage's match from its stage select, wins it with C and leaves the results as a player would.</summary>
 	static string WinStage(HostSession host, string stage)
 	{
-		string screen = host.Send("press " + stage + "; press Play; call MainMenu_CameraResponder.Title_Out; wait 7");
+		string screen = host.Send("press " + stage + "; press Play; wait 8");
 		for (int i = 0; i < 2 && screen.Contains("Canvas/Tutorials/"); ++i) screen = host.Send("press OK");
 		screen = host.Send("tap C; wait 6");
-		if (screen.Contains("ClaimPrize (button)")) host.Send("press ClaimPrize; call BitboxOpen.Sweet");
+		if (screen.Contains("ClaimPrize (button)")) host.Send("press ClaimPrize; wait 1");
 		screen = host.Send("press Next; wait 4");
 		if (screen.Contains("[UI_Container/Canvas/LevelUp]")) host.Send("press Continue");
 		return host.Send("wait 5; press Continue; wait 2");
@@ -29,8 +29,9 @@ public class AfterMatchTests
 	{
 		using (HostSession host = new HostSession())
 		{
-			string output = host.Run(FirstMatch + "; show; press ClaimPrize; show; prefs hat_unlocked_Sweatband; call BitboxOpen.Sweet; press OK; show; press OK; wait 1; show; "
-				+ "press Back; wait 4; show; press Continue; wait 5; show; prefs coins Rookie_exp; press WatchVideo; wait 3; prefs coins; press Continue; wait 2; show");
+			string output = host.Run(FirstMatch + "; show; press ClaimPrize; show; prefs hat_unlocked_Sweatband; wait 1; press OK; show; press OK; wait 1; show; "
+				+ "press Back; wait 4; show; press Continue; wait 5; show; prefs coins Rookie_exp; press WatchVideo; wait 3; prefs coins; press Continue; wait 2; show; "
+				+ "press Stage1; press Play; wait 8; tap Shift C; wait 6; show; press Restart; wait 8; tap C; wait 6; show; press ClaimPrize; wait 1; press Next; show; press Next");
 			string[] screens = output.Split("--- screen");
 			Assert.Contains("[UI_Container/Canvas/Results] (Win)", screens[1]);
 			Assert.Contains("ClaimPrize (button)", screens[1]);
@@ -59,23 +60,26 @@ public class AfterMatchTests
 			Assert.Contains("Stage1 (button)\n", stages);
 			Assert.Contains("Stage2 (button, disabled)", stages);
 			Assert.Contains("medalNode", stages.Substring(stages.IndexOf("Stage0"), stages.IndexOf("Stage1") - stages.IndexOf("Stage0")));
+			// A loss offers Restart and Exit, no Next; the win after the restart offers Next alone, and only once.
+			Assert.Contains("[UI_Container/Canvas/Results] (Lose)", screens[8]);
+			Assert.Contains("Restart (button)", screens[8]);
+			Assert.DoesNotContain("Next (button)", screens[8]);
+			Assert.Contains("[UI_Container/Canvas/Results] (Win)", screens[9]);
+			Assert.DoesNotContain("Restart (button)", screens[9]);
+			Assert.DoesNotContain("Next (button)", screens[10]);
+			Assert.Contains("no shown button named Next", output.Substring(output.LastIndexOf("> press Next")));
 		}
 	}
 
 	[Fact]
-	public void LoseScreenRestartReplaysAndExitReturnsToStageSelect()
+	public void LoseScreenExitReturnsToStageSelectWithTheNextEventStillLocked()
 	{
 		using (HostSession host = new HostSession())
 		{
-			string output = host.Run("tap T; press Play; press Challenge; press Series0; press Stage0; press Play; call MainMenu_CameraResponder.Title_Out; wait 7; tap Shift C; wait 6; show; "
-				+ "press Restart; wait 7; show; tap Shift C; wait 6; press Exit; wait 2; show; prefs series_event_unlocked");
-			string[] screens = output.Split("--- screen");
-			Assert.Contains("[UI_Container/Canvas/Results] (Lose)", screens[1]);
-			Assert.Contains("Restart (button)", screens[1]);
-			Assert.Contains("court: Match,", screens[2]);
-			Assert.DoesNotContain("Canvas/Results]", screens[2]);
-			Assert.Contains("[UI_Container/Canvas/StageSelect] (On)", screens[3]);
-			Assert.Contains("Stage1 (button, disabled)", screens[3]);
+			string output = host.Run("tap T; press Play; press Challenge; press Series0; press Stage0; press Play; wait 8; tap Shift C; wait 6; press Exit; wait 2; show; prefs series_event_unlocked");
+			Assert.Contains("[UI_Container/Canvas/StageSelect] (On)", output);
+			Assert.Contains("Stage1 (button, disabled)", output);
+			Assert.DoesNotContain("Canvas/Results]", output);
 			Assert.Equal("(unset)", HostSession.Pref(output, "series_event_unlocked"));
 		}
 	}
@@ -86,7 +90,7 @@ public class AfterMatchTests
 		using (HostSession host = new HostSession())
 		{
 			string output = host.Run("tap T; press Play; press SummerSlam; show; press OK; press Challenge; show; press Series0; show; press Stage1; press Stage0; show; "
-				+ "press Back; show; press Stage0; press Play; call MainMenu_CameraResponder.Title_Out; wait 7; show");
+				+ "press Back; show; press Stage0; press Play; wait 8; show");
 			string[] screens = output.Split("--- screen");
 			Assert.Contains("[UI_Container/Canvas/Popup_LowPRSS] (On)", screens[1]);
 			Assert.DoesNotContain("LevelSelect_SummerSlam", screens[1]);
@@ -109,7 +113,7 @@ public class AfterMatchTests
 			// PR 360 from the best character, racket and hat bought with cheat coins.
 			string buy = "press Shop; scroll UI_Container/Canvas_CharSelect/CharacterSelect/Carousel 1; wait 1; press Buy; press RacketsTab; scroll UI_Container/Canvas_CharSelect/CharacterSelect/Carousel 0.99; wait 1; press Buy; "
 				+ "press HatsTab; scroll UI_Container/Canvas_CharSelect/CharacterSelect/Carousel 0.98; wait 1; press Buy; press Back; wait 1";
-			output = host.Run("press Play; " + string.Concat(System.Linq.Enumerable.Repeat("tap I; ", 13)) + buy + "; press SummerSlam; show; press Series0; show; press Stage0; show; press Play; call MainMenu_CameraResponder.Title_Out; wait 7; "
+			output = host.Run("press Play; " + string.Concat(System.Linq.Enumerable.Repeat("tap I; ", 13)) + buy + "; press SummerSlam; show; press Series0; show; press Stage0; show; press Play; wait 8; "
 				+ "tap C; wait 6; press Next; wait 4; press Continue; wait 5; press Continue; wait 2; show; prefs Wimbledon_series_event_unlocked Wimbledon_current_event series_event_unlocked current_event");
 			screens = output.Split("--- screen");
 			Assert.Contains("[UI_Container/Canvas/LevelSelect_SummerSlam] (On)", screens[1]);
@@ -144,7 +148,7 @@ public class AfterMatchTests
 	{
 		using (HostSession host = new HostSession())
 		{
-			host.Send(FirstMatch + "; press ClaimPrize; call BitboxOpen.Sweet; press OK; press OK; wait 1; press Back; wait 4; press Continue; wait 5; press Continue; wait 2");
+			host.Send(FirstMatch + "; press ClaimPrize; wait 1; press OK; press OK; wait 1; press Back; wait 4; press Continue; wait 5; press Continue; wait 2");
 			string screen = WinStage(host, "Stage1");
 			Assert.Contains("[UI_Container/Canvas/PopUp_FPP] (On)", screen);
 			Assert.Contains("[UI_Container/Canvas/StageSelect] (On)", screen);

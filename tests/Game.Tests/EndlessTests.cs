@@ -6,14 +6,14 @@ using Xunit;
 public class EndlessTests
 {
 	const string Open = "tap T; press Play; press Endless; ";
-	const string Lose = "call MainMenu_CameraResponder.Title_Out; wait 7; tap Shift C; wait 3; press ContinueEndless; wait 2; ";
+	const string Lose = "wait 8; tap Shift C; wait 3; press ContinueEndless; wait 2; ";
 
 	[Fact]
 	public void J18_LadderOpensAWinAdvancesItAndCharacterChangeComesBack()
 	{
 		using (HostSession host = new HostSession())
 		{
-			string output = host.Run(Open + "show; prefs endless_mode; press Play; call MainMenu_CameraResponder.Title_Out; wait 7; tap C; wait 6; press Next; wait 6; press Continue; wait 2; show; prefs endless_mode af_dies; "
+			string output = host.Run(Open + "show; prefs endless_mode; press Play; wait 8; tap C; wait 6; press Next; wait 6; press Continue; wait 2; show; prefs endless_mode af_dies; "
 				+ "press ChangeCharacter; scroll UI_Container/Canvas_CharSelect/CharacterSelect/Carousel 0.125; frames 30; press Back; show");
 			string ladder = output.Substring(0, output.IndexOf("> prefs endless_mode"));
 			Assert.Equal(5, Regex.Matches(ladder, "LadderEntry").Count);

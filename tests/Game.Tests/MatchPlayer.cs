@@ -19,7 +19,7 @@ public static class MatchPlayer
 		return null;
 	}
 
-	public const string ToFirstEvent = "tap T; press Play; press Challenge; press Series0; press Stage0; press Play; call MainMenu_CameraResponder.Title_Out; wait 7";
+	public const string ToFirstEvent = "tap T; press Play; press Challenge; press Series0; press Stage0; press Play; wait 8";
 
 	static readonly Regex CourtLine = new Regex(@"court: (\w+)[^,]*, player \(([-\d.]+), ([-\d.]+)\), opponent \([^)]*\), ball (?:hidden|\(([-\d.]+), ([-\d.]+), ([-\d.]+)\))");
 	static readonly Regex Circle = new Regex(@"return circle at \(([-\d.]+), ([-\d.]+)\)");

@@ -9,7 +9,7 @@ public class MatchTests
 	{
 		using (HostSession host = new HostSession())
 		{
-			string vs = host.Send(MatchPlayer.ToFirstEvent.Replace("wait 7", "wait 2"));
+			string vs = host.Send(MatchPlayer.ToFirstEvent.Replace("wait 8", "wait 3"));
 			Assert.Contains("[UI_Container/Canvas/VS] (On)", vs);
 			Assert.Contains("opponentName = \"RONNY ROOKIE\"", vs);
 			string results = MatchPlayer.PlayUntil(host, s => s.Contains("Canvas/Results]"), 6000);
@@ -31,7 +31,7 @@ public class MatchTests
 	{
 		using (HostSession host = new HostSession())
 		{
-			host.Send("press Play; call MainMenu_CameraResponder.Title_Out; wait 5.5; press OK; hold Left; wait 2; release Left; hold Right; wait 3; release Right");
+			host.Send("press Play; wait 6.5; press OK; hold Left; wait 2; release Left; hold Right; wait 3; release Right");
 			float before = PlayerZ(host.Send("press OK"));
 			float after = PlayerZ(host.Send("tap Up; wait 1"));
 			// Ronny Rookie runs 5.9 m/s (power 6 between 5 and 20 m/s), his net multiplier is 1.
@@ -76,7 +76,7 @@ public class MatchTests
 	{
 		using (HostSession host = new HostSession())
 		{
-			Assert.Contains("Tutorials/movementLR] (On)", host.Send("press Play; call MainMenu_CameraResponder.Title_Out; wait 5.5"));
+			Assert.Contains("Tutorials/movementLR] (On)", host.Send("press Play; wait 6.5"));
 			string right = host.Send("press OK; hold Left; wait 2; release Left");
 			Assert.Contains("Text = \"Move Right\"", right);
 			Assert.Contains("  rightArrow", right);
@@ -139,7 +139,7 @@ public class MatchTests
 		using (HostSession host = new HostSession())
 		{
 			host.Send(MatchPlayer.ToFirstEvent + "; tap C; wait 5; call Results_Screen.ExitPressed; wait 1");
-			string exited = host.Send("press Stage1; press Play; call MainMenu_CameraResponder.Title_Out; wait 7; press PauseButton; press Exit; wait 1");
+			string exited = host.Send("press Stage1; press Play; wait 8; press PauseButton; press Exit; wait 1");
 			Assert.Contains("[UI_Container/Canvas/StageSelect]", exited);
 			Assert.DoesNotContain("PopUp_FPP", exited);
 		}
@@ -157,7 +157,7 @@ public class MatchTests
 			Assert.Matches("pref coins = 1000[\\s\\S]*pref coins = 0", keys);
 			Assert.Matches("pref character_unlocked_Blaze = 1\\s+pref series_unlocked = 10000", keys);
 			Assert.Matches("pref character_unlocked_Blaze = \\(unset\\)\\s+pref coins = \\(unset\\)\\s+pref first_play = \\(unset\\)", keys);
-			string lost = host.Run("tap T; press Play; press Challenge; press Series0; press Stage0; press Play; call MainMenu_CameraResponder.Title_Out; wait 7; tap Shift C; wait 3; show");
+			string lost = host.Run("tap T; press Play; press Challenge; press Series0; press Stage0; press Play; wait 8; tap Shift C; wait 3; show");
 			Assert.Contains("[UI_Container/Canvas/Results] (Lose)", lost);
 			// The debug menu opens with a tap of the top-centre strip; its first button adds 1000 coins.
 			string menu = host.Run("click 523 585; click 100 559; prefs coins");

@@ -58,7 +58,7 @@ public class SettingsServicesTests
 		using (HostSession host = new HostSession())
 		{
 			File.WriteAllText(host.PrefsFile, "{\"af_dies\":9}");
-			const string match = "press Stage0; press Play; call MainMenu_CameraResponder.Title_Out; wait 7; ";
+			const string match = "press Stage0; press Play; wait 8; ";
 			string output = host.Run("background; foreground; tap T; press Play; press Challenge; press Series0; " + match + "show; tap Shift C; wait 3; show; prefs af_dies; "
 				+ "press Restart; wait 7; press PauseButton; press Exit; wait 1; " + match + "press PauseButton; press Exit; wait 1; press CoinButton; press Pack0");
 			Assert.Equal(2, Regex.Matches(output, "\\[tenjin\\] Connect").Count);

@@ -27,7 +27,8 @@ public class ShopTests
 		{
 			string output = host.Run(Menu + "press Shop; wait 1; " + Carousel + "0.2778; frames 2; prefs selected_character; " + Carousel + "0.3889; frames 2; show; prefs selected_character; "
 				+ "press Buy; show; press Close; wait 1; tap I; press Buy; press Buy; show; prefs coins selected_character character_unlocked_Duke; "
-				+ "press RacketsTab; frames 3; show; press Back; show");
+				+ "press RacketsTab; frames 3; show; press CharactersTab; frames 3; prefs selected_character; press HatsTab; frames 3; show; press Back; show; "
+				+ "press Shop; wait 1; show; prefs selected_character selected_racket selected_hat");
 			string[] screens = output.Split("--- screen");
 			Assert.Equal("Pip", HostSession.Pref(screens[0], "selected_character"));
 			Assert.Contains("nameText = \"DUKE DAWSON\"", screens[1]);
@@ -44,9 +45,17 @@ public class ShopTests
 			Assert.Equal("1", HostSession.Pref(screens[3], "character_unlocked_Duke"));
 			Assert.Contains("nameText = \"WOODEN RACKET\"", screens[4]);
 			Assert.Contains("Rackets (button)", screens[4]);
-			Assert.Contains("[UI_Container/Canvas/ModeSelect] (On)", screens[5]);
-			Assert.Contains("Character_Duke(Clone)", screens[5]);
-			Assert.DoesNotContain("CharacterSelect]", screens[5]);
+			// With no hat worn the hats tab centres the no-hat tile; a tab round trip and a reopen keep what is worn.
+			Assert.Contains("Carousel scrolled to (0.1, 0.0)", screens[5]);
+			Assert.Contains("nameText = \"\"", screens[5]);
+			Assert.Equal("Duke", HostSession.Pref(screens[4], "selected_character"));
+			Assert.Contains("[UI_Container/Canvas/ModeSelect] (On)", screens[6]);
+			Assert.Contains("Character_Duke(Clone)", screens[6]);
+			Assert.DoesNotContain("CharacterSelect]", screens[6]);
+			Assert.Contains("nameText = \"DUKE DAWSON\"", screens[7]);
+			Assert.Equal("Duke", HostSession.Pref(screens[7], "selected_character"));
+			Assert.Equal("Wooden", HostSession.Pref(screens[7], "selected_racket"));
+			Assert.Equal("__none__", HostSession.Pref(screens[7], "selected_hat"));
 		}
 	}
 
@@ -55,7 +64,7 @@ public class ShopTests
 	{
 		using (HostSession host = new HostSession())
 		{
-			string output = host.Run(Menu + "press BitBox; press Rare; show; press Close; show; tap I; press Rare; show; call BitboxOpen.Sweet; show; "
+			string output = host.Run(Menu + "press BitBox; press Rare; show; press Close; show; tap I; press Rare; show; wait 1; show; "
 				+ "prefs coins character_unlocked_Comet character_unlocked_Frost racket_unlocked_Carbon racket_unlocked_Graphite hat_unlocked_Visor hat_unlocked_ProBand");
 			string[] screens = output.Split("--- screen");
 			Assert.Contains("Price = \"250\"", screens[1]);
@@ -77,7 +86,7 @@ public class ShopTests
 	{
 		using (HostSession host = new HostSession())
 		{
-			string output = host.Run(Menu + "tap I; press BitBox; " + string.Concat(Enumerable.Repeat("press Common; call BitboxOpen.Sweet; ", 4))
+			string output = host.Run(Menu + "tap I; press BitBox; " + string.Concat(Enumerable.Repeat("press Common; wait 1; ", 4))
 				+ "show; prefs coins character_unlocked_Duke character_unlocked_Maple racket_unlocked_Training hat_unlocked_Sweatband");
 			string screen = HostSession.LastScreen(output);
 			Assert.Contains("Common (button, disabled)\n    Label = \"COMMON\"\n    Price = \"FULL\"", screen);
@@ -167,7 +176,7 @@ public class ShopTests
 		using (HostSession host = new HostSession())
 		{
 			File.WriteAllText(host.PrefsFile, "{\"fpp_active\":1," + StartTime(1) + "}");
-			string output = host.Run(Menu + "tap I; tap I; tap I; press BitBox; " + string.Concat(Enumerable.Repeat("press Epic; call BitboxOpen.Sweet; ", 6))
+			string output = host.Run(Menu + "tap I; tap I; tap I; press BitBox; " + string.Concat(Enumerable.Repeat("press Epic; wait 1; ", 6))
 				+ "prefs coins character_unlocked_Eagle character_unlocked_Blaze hat_unlocked_Wizard racket_unlocked_Nova");
 			Assert.Equal("500", HostSession.Pref(output, "coins"));
 			Assert.Equal("(unset)", HostSession.Pref(output, "character_unlocked_Eagle"));

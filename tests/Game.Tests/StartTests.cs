@@ -31,7 +31,7 @@ public class StartTests
 	{
 		using (HostSession host = new HostSession())
 		{
-			string first = host.Run("press Play; call MainMenu_CameraResponder.Title_Out; wait 5; show; prefs current_series current_event first_play");
+			string first = host.Run("press Play; wait 6; show; prefs current_series current_event first_play");
 			Assert.Contains("Event Started {Court=Court_BouncyStadium, Series=0, Event Number=0", first);
 			string screen = HostSession.LastScreen(first);
 			Assert.Contains("[UI_Container/Canvas/HUD]", screen);
