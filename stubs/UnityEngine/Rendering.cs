@@ -1,8 +1,9 @@
 // Stand-ins for rendering, animation and audio-visual components: they hold their values and draw
 // nothing. Animator remembers triggers, floats and its state, whose time grows with the frames since
 // it was entered (each clip is a 1 s placeholder). The scene gives a state the clip's work: what
-// entering it (by Play or a trigger of its name) shows or hides, and the animation event its end calls. Camera projects with real math; particle systems
-// report playing until their duration has passed. GUI.Button answers a click inside its rect.
+// entering it (by Play or a trigger of its name) shows or hides, and the animation event its end
+// calls. Camera projects with real math; particle systems report playing until their duration has
+// passed. GUI.Button answers a click inside its rect.
 using System;
 using System.Collections.Generic;
 
@@ -82,7 +83,8 @@ namespace UnityEngine
 				running.Remove(a);
 				Action ended = a.clipEnd;
 				a.clipEnd = null;
-				ended();
+				try { ended(); }
+				catch (Exception e) { Debug.LogException(e); }
 			}
 		}
 
