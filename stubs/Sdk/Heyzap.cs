@@ -1,5 +1,5 @@
 // Stand-in for the Heyzap ad network: an ad is always ready, a video plays to its end at once;
-// shows are counted and logged, nothing is displayed.
+// shows are logged, nothing is displayed.
 namespace Heyzap
 {
 	public class HZInterstitialAd
@@ -7,7 +7,6 @@ namespace Heyzap
 		public delegate void AdDisplayListener(string state, string tag);
 
 		static AdDisplayListener listener;
-		public static int ShowCount;
 
 		public static bool IsAvailable() { return true; }
 
@@ -15,7 +14,6 @@ namespace Heyzap
 
 		public static void Show()
 		{
-			ShowCount++;
 			UnityEngine.Debug.Log("[ads] interstitial shown");
 			if (listener == null) return;
 			listener("show", "default");
@@ -28,7 +26,6 @@ namespace Heyzap
 		public delegate void AdDisplayListener(string state, string tag);
 
 		static AdDisplayListener listener;
-		public static int ShowCount;
 
 		public static bool IsAvailable() { return true; }
 
@@ -36,7 +33,6 @@ namespace Heyzap
 
 		public static void Show()
 		{
-			ShowCount++;
 			UnityEngine.Debug.Log("[ads] rewarded video shown to its end");
 			if (listener == null) return;
 			listener("show", "default");

@@ -25,7 +25,6 @@ namespace UnityEngine
 		public string state { get; private set; } = string.Empty;
 		public readonly Dictionary<string, (Action entered, Action ended)> clips = new Dictionary<string, (Action, Action)>();
 		static readonly List<Animator> running = new List<Animator>();
-		Action clipEnd;
 		float baseTime;
 		float baseNormalizedTime;
 		float animationSpeed = 1f;
@@ -65,12 +64,10 @@ namespace UnityEngine
 			state = stateName;
 			baseNormalizedTime = normalizedTime;
 			baseTime = Time.time;
-			clipEnd = null;
 			running.Remove(this);
 			if (!clips.TryGetValue(stateName, out (Action entered, Action ended) clip)) return;
+			if (clip.ended != null) running.Add(this);
 			clip.entered?.Invoke();
-			clipEnd = clip.ended;
-			if (clipEnd != null) running.Add(this);
 		}
 
 		/// <summary>Calls the end event of each clip that has played through (after the frame's updates).</summary>
@@ -81,9 +78,7 @@ namespace UnityEngine
 				// 60 frames of float time sum to just under 1 s.
 				if (!a.isActiveAndEnabled || a.NormalizedTime < 0.999f) continue;
 				running.Remove(a);
-				Action ended = a.clipEnd;
-				a.clipEnd = null;
-				try { ended(); }
+				try { a.clips[a.state].ended(); }
 				catch (Exception e) { Debug.LogException(e); }
 			}
 		}
