@@ -61,6 +61,7 @@ public class ActionCamera : MonoBehaviour
 			restoreCameraCountdown -= Time.deltaTime;
 			if ( restoreCameraCountdown <= 0.0f && onCameraSequenceComplete != null )
 			{
+				SetNormalCamera();
 				onCameraSequenceComplete();
 			}
 		}

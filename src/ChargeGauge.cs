@@ -47,7 +47,7 @@ public class ChargeGauge : MonoBehaviour {
 		transform.position = Vector3.one * 1000000.0f;
 
 		PlayPFX();
-		PlayDespawnPFX();
+		StartCoroutine(PlayDespawnPFX());
 	}
 
 	private void OnDestroy() {
@@ -94,7 +94,8 @@ public class ChargeGauge : MonoBehaviour {
 			instance.UpdateAudio(chargeLevel);
 		// otherwise we need to show the gauge
 		} else {
-			// make it visible to begin with
+			// make it visible to begin with, and cancel a despawn still pending from the last hide
+			instance.StopAllCoroutines();
 			instance.gameObject.SetActive(true);
 			instance.meshNode.SetActive(true);
 

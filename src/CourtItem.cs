@@ -94,6 +94,7 @@ public class CourtItem : MonoBehaviour
                 CourtItemSpawner.OnItemCollected(this);
                 state = State.FadeOut;
                 stateTimer = 0.0f;
+                AudioController.Play("Pickup_Clear");
 
                 // Spawn PFX.
                 CreatePFX(pfxCollectionPrefab);

@@ -22,7 +22,8 @@ public class PlayParticleEffect : MonoBehaviour
 	{
 		for(int i = 0; i < targets.Length; i++)
 		{
-			targets[i].Play();
+			if (targets[i] != null)
+				targets[i].Play();
 		}
 	}
 }

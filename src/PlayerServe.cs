@@ -198,7 +198,7 @@ public class PlayerServe
             {
                 GenerateServeTarget(0.8f);
                 Vector3 randomPosition = new Vector3(UnityEngine.Random.Range(-1.0f, 1.0f), 0, UnityEngine.Random.Range(-1.0f, 1.0f));
-                float accuracyRadius = serveData.accuracyCircleMaxRadius * q;
+                float accuracyRadius = serveData.accuracyCircleMaxRadius * randomChance;
                 serveTarget = serveTarget + randomPosition * accuracyRadius;
                 player.ball.GeneratePath(LaunchPosition(),
                                          serveTarget,

@@ -103,7 +103,7 @@ public class ScoreBoard : MonoBehaviour
 
     public bool CouldPlayerWinMatchThisPoint()
     {
-        return playerScore + 1 - opponentScore >= 2;
+        return CheckForVictoryCondition(playerScore + 1, opponentScore);
     }
 
     public bool IsFirstPoint()

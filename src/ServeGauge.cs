@@ -32,7 +32,7 @@ public class ServeGauge : MonoBehaviour
 
 		// Cause the animator to Awake and create its stuff, Particle Systems fail otherwise
 		PlaySpawnPFX();
-		PlayDespawnPFX();
+		StartCoroutine(PlayDespawnPFX());
 	}
 
 	void OnDestroy()

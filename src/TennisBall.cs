@@ -502,7 +502,7 @@ public class TennisBall : MonoBehaviour
 
 	public bool HasBounced()
 	{
-		return pathIndex < bounceIndices[0];
+		return pathIndex >= bounceIndices[0];
 	}
 
 	public void OnBounce()

@@ -171,7 +171,7 @@ public class TennisCourt : MonoBehaviour
 
         if (variantCourts != null)
         {
-			int randChild = Random.Range(0, variantCourts.transform.childCount - 1);
+			int randChild = Random.Range(0, variantCourts.transform.childCount);
 
 			for (int i = 0; i < variantCourts.transform.childCount; i++)
 			{

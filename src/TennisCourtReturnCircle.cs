@@ -50,8 +50,8 @@ public class TennisCourtReturnCircle : MonoBehaviour
             {
                 Vector3 position = ball.nodes[i].position;
 
-                // once a location is valid, only consider locations within the depth bounds
-                if (isValid)
+                // once a location within the depth bounds is found, only consider locations within them
+                if (bestHeight < float.MaxValue || (position.z >= minDepth && position.z <= maxDepth))
                 {
                     // skip all if outside depth bounds
                     if (position.z < minDepth || position.z > maxDepth)
@@ -66,6 +66,7 @@ public class TennisCourtReturnCircle : MonoBehaviour
                         transform.position = new Vector3(position.x, 0.0f, position.z);
                         ballHeightAtReturnLocation = position.y;
                         bestHeight = heightDiff;
+                        isValid = true;
                     }
                 }
                 else

@@ -387,6 +387,9 @@ public class TennisPlayer : MonoBehaviour
 
                 movementSpeedMultiplierActive = false;
                 chargeSpeedMultiplierActive = false;
+                StopPFX( movementSpeedPFXInstance );
+                StopPFX( chargeSpeedPFXInstance );
+                AudioController.Stop( "Pickup_Speed_Loop" );
 
                 PlayPFX( hyperModePFXInstance );
 

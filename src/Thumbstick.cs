@@ -1,6 +1,7 @@
 /*
  * Floating on-screen stick. A pointer-down shows the background at the touch point and starts
- * tracking. Update then follows the touch at index m_Id, moves the foreground knob to it and
+ * tracking. Update then follows the touch whose finger id is m_Id (the mouse for a mouse button's
+ * negative id), moves the foreground knob to it and
  * clamps the knob within 100 local units of its parent origin. A pointer-up hides both images and
  * resets tracking. The axis flags are derived from axesToUse on enable, and the clamped offset is
  * passed to UpdateVirtualAxes.
@@ -14,7 +15,7 @@ public class Thumbstick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     public float Xsensitivity = 1.0f;
     public float Ysensitivity = 1.0f;
     /// <summary>
-    /// -2 means no tracked pointer. OnPointerUp restores it, and Update skips touch lookup while it
+    /// -2 means no tracked pointer. OnPointerUp restores it, and Update follows nothing while it
     /// holds.
     /// </summary>
     int m_Id = -2;
@@ -97,20 +98,13 @@ public class Thumbstick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             return;
         }
 
-        bool release = false;
-
-        // When the touch count equals m_Id, m_Id is lowered by one for this frame and raised again
-        // at the end of Update. This keeps Input.touches[m_Id] inside the array.
-        if (Input.touchCount == m_Id && m_Id != -2)
-        {
-            m_Id--;
-            release = true;
-        }
-
         Vector2 screenPoint;
+        int index = System.Array.FindIndex(Input.touches, t => t.fingerId == m_Id);
 
-        if (Input.touchCount >= m_Id + 1 && m_Id != -2){
-            screenPoint = Input.touches[m_Id].position;
+        if (index >= 0){
+            screenPoint = Input.touches[index].position;
+        }else if (m_Id < 0 && m_Id != -2){
+            screenPoint = Input.mousePosition;
         }else{
             return;
         }
@@ -126,11 +120,6 @@ public class Thumbstick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
         m_ThumbForeground.rectTransform.localPosition = clamped;
 
         this.UpdateVirtualAxes(new Vector3(clamped.x, clamped.y, 0f));
-
-        if (release)
-        {
-            m_Id++;
-        }
     }
 
     public void OnPointerUp(PointerEventData data)

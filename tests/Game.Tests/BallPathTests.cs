@@ -1,5 +1,5 @@
 // The rules the match rests on, run in this process on the host's scene: the ball's path over the
-// net and a failed serve's target.
+// net, a failed serve's target, the return circle of a short ball and the charge gauge.
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -39,5 +39,35 @@ public class BallPathTests
 		TennisBall ball = ((TennisCourt)scene).ball;
 		Assert.Equal(-1, ball.hitNetIndex);
 		Assert.InRange(ball.nodes[ball.bounceIndices[0]].position.z, -7.5f, -3f);
+	}
+
+	[Fact]
+	public void ABallBouncingPastTheReturnBandPutsTheReturnCircleWhereTheBallIsNearestTheHittingHeight()
+	{
+		TennisCourt court = (TennisCourt)scene;
+		TennisBall ball = court.ball;
+		ball.GeneratePath(new Vector3(0f, 1f, -12f), new Vector3(0f, 0f, 15f), 30f, 0f);
+		Assert.True(ball.hitNetIndex == -1 && ball.bounceCount >= 2 && ball.nodes[ball.bounceIndices[0]].position.z > court.baseLine + 2f);
+		TennisCourtReturnCircle circle = court.player.basePlayer.returnCircles[1];
+		circle.CalculateLocation(court.baseLine - 2f, court.baseLine + 2f, 1f, false);
+		int best = ball.bounceIndices[0];
+		for (int i = best; i < ball.bounceIndices[1]; ++i)
+		{
+			if (Mathf.Abs(ball.nodes[i].position.y - 1f) < Mathf.Abs(ball.nodes[best].position.y - 1f)) best = i;
+		}
+		Assert.Equal(ball.nodes[best].position.z, circle.transform.position.z, 3);
+	}
+
+	[Fact]
+	public void AChargeStartedWhileTheLastGaugeBreaksKeepsItsGauge()
+	{
+		GameObject player = ((TennisCourt)scene).player.gameObject;
+		ChargeGauge.Show(player, 0.3f);
+		ChargeGauge.Hide(true);
+		Commands.Run("wait 0.5");
+		ChargeGauge.Show(player, 0.3f);
+		Commands.Run("wait 1");
+		Assert.True(ChargeGauge.instance.meshNode.activeSelf);
+		ChargeGauge.Hide(false);
 	}
 }

@@ -53,6 +53,9 @@ public class MatchTests
 			string coin = MatchPlayer.PlayUntil(host, s => Regex.IsMatch(s, "coins [1-9]"), 8000, s => MatchPlayer.ItemOf(s, "Coin"));
 			Assert.NotNull(coin);
 			Assert.Matches("text = \"\\+(10|20)\"", coin);
+			// The clear sound plays once as the collected coin fades out, not every frame of the fade.
+			Assert.Contains("Pickup_Clear", coin);
+			Assert.DoesNotContain("Pickup_Clear x", coin + host.Send("frames 30"));
 			string powerUp = MatchPlayer.PlayUntil(host, s => s.Contains("  chargeSpeed") || s.Contains("  movementSpeed"), 8000, s => MatchPlayer.ItemOf(s, "Multiplier"));
 			Assert.NotNull(powerUp);
 			Assert.NotNull(MatchPlayer.PlayUntil(host, s => !s.Contains("  chargeSpeed") && !s.Contains("  movementSpeed"), 300));
