@@ -102,7 +102,7 @@ public class Thumbstick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
         int index = System.Array.FindIndex(Input.touches, t => t.fingerId == m_Id);
 
         if (index >= 0){
-            screenPoint = Input.touches[index].position;
+            screenPoint = Input.GetTouch(index).position;
         }else if (m_Id < 0 && m_Id != -2){
             screenPoint = Input.mousePosition;
         }else{
