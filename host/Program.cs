@@ -248,6 +248,7 @@ public static class ScreenPrinter
 			if (text != null) line += " = \"" + text.text + "\"";
 			if (button != null) line += button.interactable && button.enabled ? " (button)" : " (button, disabled)";
 			if (image != null && image.fillAmount < 1f) line += " fill " + image.fillAmount.ToString("0.00");
+			if (go.GetComponent<Animator>() != null && go.GetComponent<Animator>().state != "") line += " (" + go.GetComponent<Animator>().state + ")";
 			if (go.GetComponent<ScrollRect>() != null) line += " scrolled to " + go.GetComponent<ScrollRect>().normalizedPosition;
 			sb.AppendLine(line);
 		}

@@ -36,6 +36,7 @@ public static partial class Scene
 			LevelSelectButton b = Add<LevelSelectButton>(Button(handler, "Series" + i, null));
 			b.summerSlam = summerSlam;
 			b.animator = Add<Animator>(b.gameObject);
+			b.animator.clips["Unlock"] = (null, () => b.animator.Play("Open_Idle"));
 			OnClick(b.gameObject, Hide(levelScreen), Show(stageScreen), () => onSeriesSelected(b.gameObject));
 		}
 		Button(screen, "Back", "BACK", Hide(levelScreen), Show(modeSelect));

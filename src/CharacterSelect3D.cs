@@ -166,7 +166,7 @@ public class CharacterSelect3D : MonoBehaviour
     /// <param name="force">Force even if already set</param>
     public void SetHat(GameData.HatData hat, bool force = false)
     {
-        if ((currentHat == hat))
+        if ((currentHat == hat) && !force)
         {
             return;
         }

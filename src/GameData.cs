@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 /**
  * this singleton class holds typed game data in:
@@ -67,23 +68,23 @@ public class GameData : MonoBehaviour {
 	public void Update() {
 		UpdateFpp ();
 
-		if (Input.GetKeyDown (KeyCode.R)) {
+		if (Debug.isDebugBuild && Input.GetKeyDown (KeyCode.R)) {
 			Reset ();
 		}
 
-		if (Input.GetKeyDown (KeyCode.A)) {
+		if (Debug.isDebugBuild && Input.GetKeyDown (KeyCode.A)) {
 			UnlockAll ();
 		}
 
-		if (Input.GetKeyDown (KeyCode.I)) {
+		if (Debug.isDebugBuild && Input.GetKeyDown (KeyCode.I)) {
 			AdjustCoinCount (1000);
 		}
 
-		if (Input.GetKeyDown (KeyCode.I) && Input.GetKey (KeyCode.LeftShift)) {
+		if (Debug.isDebugBuild && Input.GetKeyDown (KeyCode.I) && Input.GetKey (KeyCode.LeftShift)) {
 			PlayerPrefs.SetInt ("coins", 0);
 		}
 
-		if (Input.GetKeyDown (KeyCode.T)) {
+		if (Debug.isDebugBuild && Input.GetKeyDown (KeyCode.T)) {
 			FinishAllTutorials ();
 		}
 
@@ -127,19 +128,23 @@ public class GameData : MonoBehaviour {
 	}
 
 	public void UnlockFreeItems() {
+		int showUnlockedItems = PlayerPrefs.GetInt ( "show_unlocked_items", 0 );
 		for( int i = 0; i < freeCharacters && i < orderedCharacters.Count; ++i ) {
 			UnlockCharacter( orderedCharacters[ i ].identifier );
+			PlayerPrefs.SetInt ( "show_character_notification_" + orderedCharacters[ i ].identifier, 0 );
 		}
 
 		for( int i = 0; i < freeRackets && i < orderedRackets.Count; ++i ) {
 			UnlockRacket( orderedRackets[ i ].identifier );
+			PlayerPrefs.SetInt ( "show_racket_notification_" + orderedRackets[ i ].identifier, 0 );
 		}
 
 		for( int i = 0; i < freeHats && i < orderedHats.Count; ++i ) {
 			UnlockHat( orderedHats[ i ].identifier );
+			PlayerPrefs.SetInt ( "show_hat_notification_" + orderedHats[ i ].identifier, 0 );
 		}
 
-		ClearUnlockItemNotifications ();
+		PlayerPrefs.SetInt ( "show_unlocked_items", showUnlockedItems );
 	}
 
 	public static bool IsCharacterUnlocked( string name ) {
@@ -681,7 +686,7 @@ public class GameData : MonoBehaviour {
 					data.basePower = int.Parse( tokens[ 4 ] );
 					data.baseAccuracy = 0;
 					data.baseSpeed = 0;
-					data.playerNetMovementSpeedMultiplier = float.Parse( tokens[ 5 ] );
+					data.playerNetMovementSpeedMultiplier = float.Parse( tokens[ 5 ], CultureInfo.InvariantCulture );
 					characters.Add( data.identifier, data );
 					orderedCharacters.Add( data );
 				}
@@ -815,7 +820,7 @@ public class GameData : MonoBehaviour {
 				data.opponentRacket = rackets[ tokens[ 3 ] ];
 				data.opponentHat = hats.ContainsKey( tokens[ 4 ] )? hats[ tokens[ 4 ] ] : null;
 				data.opponentExpLevel = int.Parse( tokens[ 5 ] );
-				data.opponentScale = float.Parse( tokens[ 6 ] );
+				data.opponentScale = float.Parse( tokens[ 6 ], CultureInfo.InvariantCulture );
 				data.seriesNumber = currentSeries.seriesNumber;
 				data.eventNumber = currentSeries.events.Count;
 				data.isSummerSlam = false;
@@ -864,7 +869,7 @@ public class GameData : MonoBehaviour {
                 data.opponentRacket = rackets[tokens[3]];
                 data.opponentHat = hats.ContainsKey(tokens[4]) ? hats[tokens[4]] : null;
                 data.opponentExpLevel = int.Parse(tokens[5]);
-                data.opponentScale = float.Parse(tokens[6]);
+                data.opponentScale = float.Parse(tokens[6], CultureInfo.InvariantCulture);
                 data.seriesNumber = currentSeries.seriesNumber;
                 data.eventNumber = currentSeries.events.Count;
                 data.isSummerSlam = true;
@@ -876,20 +881,20 @@ public class GameData : MonoBehaviour {
     private GameData.AIData LoadAIData( string[] tokens, int offset = 0 ) {
 		return new AIData(){
 			basePower = int.Parse( tokens[ offset + 0 ] ),
-			reach = float.Parse( tokens[ offset + 1 ] ),
-			reactionTimeMin = float.Parse( tokens[ offset + 2 ] ),
-			reactionTimeMax = float.Parse( tokens[ offset + 3 ] ),
-			chargeSpeedMultiplier = float.Parse( tokens[ offset + 4 ] ),
-			movementSpeedMultiplier = float.Parse( tokens[ offset + 5 ] ),
-			movementSpeedMultiplierNet = float.Parse( tokens[ offset + 6 ] ),
-			moveToNetChance = float.Parse( tokens[ offset + 7 ] ),
-			forehandSpeedMultiplier = float.Parse( tokens[ offset + 8 ] ),
-			backhandSpeedMultiplier = float.Parse( tokens[ offset + 9 ] ),
-			serveSpeedMultiplier = float.Parse( tokens[ offset + 10 ] ),
-			chanceToHitWide = float.Parse( tokens[ offset + 11 ] ),
-			maxReturnDistanceFromPlayerWide = float.Parse( tokens[ offset + 12 ] ),
-			maxReturnDistanceFromPlayer = float.Parse( tokens[ offset + 13 ] ),
-			dropLobChance = float.Parse( tokens[ offset + 14 ] )
+			reach = float.Parse( tokens[ offset + 1 ], CultureInfo.InvariantCulture ),
+			reactionTimeMin = float.Parse( tokens[ offset + 2 ], CultureInfo.InvariantCulture ),
+			reactionTimeMax = float.Parse( tokens[ offset + 3 ], CultureInfo.InvariantCulture ),
+			chargeSpeedMultiplier = float.Parse( tokens[ offset + 4 ], CultureInfo.InvariantCulture ),
+			movementSpeedMultiplier = float.Parse( tokens[ offset + 5 ], CultureInfo.InvariantCulture ),
+			movementSpeedMultiplierNet = float.Parse( tokens[ offset + 6 ], CultureInfo.InvariantCulture ),
+			moveToNetChance = float.Parse( tokens[ offset + 7 ], CultureInfo.InvariantCulture ),
+			forehandSpeedMultiplier = float.Parse( tokens[ offset + 8 ], CultureInfo.InvariantCulture ),
+			backhandSpeedMultiplier = float.Parse( tokens[ offset + 9 ], CultureInfo.InvariantCulture ),
+			serveSpeedMultiplier = float.Parse( tokens[ offset + 10 ], CultureInfo.InvariantCulture ),
+			chanceToHitWide = float.Parse( tokens[ offset + 11 ], CultureInfo.InvariantCulture ),
+			maxReturnDistanceFromPlayerWide = float.Parse( tokens[ offset + 12 ], CultureInfo.InvariantCulture ),
+			maxReturnDistanceFromPlayer = float.Parse( tokens[ offset + 13 ], CultureInfo.InvariantCulture ),
+			dropLobChance = float.Parse( tokens[ offset + 14 ], CultureInfo.InvariantCulture )
 		};
 	}
 
@@ -899,7 +904,7 @@ public class GameData : MonoBehaviour {
 			coins = int.Parse( tokens[ offset + 1 ] ),
 			itemType = tokens[ offset + 2 ],
 			itemName = tokens[ offset + 3 ],
-			itemChance = float.Parse( tokens[ offset + 4 ] )
+			itemChance = float.Parse( tokens[ offset + 4 ], CultureInfo.InvariantCulture )
 		};
 	}
 	#endregion
@@ -1001,7 +1006,7 @@ public class GameData : MonoBehaviour {
             return true;
         }
 
-        DateTime timeCheck = Convert.ToDateTime(lastTime);
+        DateTime timeCheck = Convert.ToDateTime(lastTime, CultureInfo.InvariantCulture);
 
         if (DateTime.Now > timeCheck)
         {
@@ -1012,7 +1017,7 @@ public class GameData : MonoBehaviour {
     }
 		
 	public static void OnAdvertisementShown() {
-		PlayerPrefs.SetString ("interstitalTime", DateTime.Now.AddSeconds (RemoteSync.InterstitialCooldown).ToString ());
+		PlayerPrefs.SetString ("interstitalTime", DateTime.Now.AddSeconds (RemoteSync.InterstitialCooldown).ToString (CultureInfo.InvariantCulture));
 		Debug.Log ("[INTERSTITAL COOLDOWN] Reseting Cooldown: "+RemoteSync.InterstitialCooldown);
 	}
 

@@ -92,6 +92,7 @@ public class GameData_EndlessMode : MonoBehaviour
         {
             GameData.AdjustCoinCount(-instance.currentRetryCost);
             instance.currentRetryCost *= instance.retryCostMultiplier;
+            instance.currentRetryAttemptCoins++;
             return true;
         }
         else
@@ -150,9 +151,9 @@ public class GameData_EndlessMode : MonoBehaviour
     private StageData BuildStage(int stageIndex)
     {
         StageData data = new StageData();
-        data.character = SelectRandomCharacter();
-        data.racket = SelectRandomRacket();
-        data.hat = SelectRandomHat();
+        data.character = SelectRandomCharacter(stageIndex);
+        data.racket = SelectRandomRacket(stageIndex);
+        data.hat = SelectRandomHat(stageIndex);
 
         data.powerLevel = basePowerLevel + (stageIndex * powerLevelIncreasePerStage);
 
@@ -176,11 +177,11 @@ public class GameData_EndlessMode : MonoBehaviour
         return collection[Random.Range(0, collection.Count)];
     }
 
-    private GameData.CharacterData SelectRandomCharacter()
+    private GameData.CharacterData SelectRandomCharacter(int stageIndex)
     {
         bool[] unlockRanges = new bool[3];
 
-        CalculateUnlockRanges(ref unlockRanges);
+        CalculateUnlockRanges(ref unlockRanges, stageIndex);
 
         var availableCharacters = new List<GameData.CharacterData>();
         availableCharacters.Capacity = GameData.instance.orderedCharacters.Count;
@@ -208,11 +209,11 @@ public class GameData_EndlessMode : MonoBehaviour
         return character;
     }
 
-    private GameData.RacketData SelectRandomRacket()
+    private GameData.RacketData SelectRandomRacket(int stageIndex)
     {
         bool[] unlockRanges = new bool[3];
 
-        CalculateUnlockRanges(ref unlockRanges);
+        CalculateUnlockRanges(ref unlockRanges, stageIndex);
 
         var availableRackets = new List<GameData.RacketData>();
         availableRackets.Capacity = GameData.instance.orderedRackets.Count;
@@ -227,11 +228,11 @@ public class GameData_EndlessMode : MonoBehaviour
         return availableRackets[Random.Range(0, availableRackets.Count)];
     }
 
-    private GameData.HatData SelectRandomHat()
+    private GameData.HatData SelectRandomHat(int stageIndex)
     {
         bool[] unlockRanges = new bool[3];
 
-        CalculateUnlockRanges(ref unlockRanges);
+        CalculateUnlockRanges(ref unlockRanges, stageIndex);
 
         var availableHats = new List<GameData.HatData>();
         availableHats.Capacity = GameData.instance.orderedHats.Count;
@@ -246,7 +247,7 @@ public class GameData_EndlessMode : MonoBehaviour
         return availableHats[Random.Range(0, availableHats.Count)];
     }
 
-    private void CalculateUnlockRanges(ref bool[] unlockRanges)
+    private void CalculateUnlockRanges(ref bool[] unlockRanges, int stageIndex)
     {
         foreach (var r in rarityRanges)
         {
@@ -255,8 +256,8 @@ public class GameData_EndlessMode : MonoBehaviour
                 continue;
             }
 
-            if (CurrentEndlessStage() >= r.startLevel &&
-               (CurrentEndlessStage() <= r.endLevel || r.endLevel == -1))
+            if (stageIndex >= r.startLevel &&
+               (stageIndex <= r.endLevel || r.endLevel == -1))
             {
                 unlockRanges[r.quality] = true;
             }

@@ -41,9 +41,11 @@ public class LevelSelect : MonoBehaviour
 
             if (i <= seriesUnlocked)
             {
-                if (levelSelectButtons[i].animator != null)
+                Animator animator = levelSelectButtons[i].animator;
+                if (animator != null && !animator.GetCurrentAnimatorStateInfo(0).IsName("Open_Idle")
+                    && !animator.GetBool("Unlock") && !animator.GetCurrentAnimatorStateInfo(0).IsName("Unlock"))
                 {
-                    // Jump back to open state
+                    // Jump back to open state, unless it is there already or the unlock is playing
                     levelSelectButtons[i].animator.Play("Open_Idle", 0, 0.0f);
                 }
 

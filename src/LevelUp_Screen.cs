@@ -120,12 +120,13 @@ public class LevelUp_Screen : MonoBehaviour
 
         // set progress bar
 
-        var expStartLevel = GameData_ExpCurve.ExpRequiredForLevel(levelStart);
-        var expEndLevel = GameData_ExpCurve.ExpRequiredForLevel(levelEnd);
-		// Fill is how far endExp has gone past the start level's threshold, divided by the gap
-		// between the two levels' thresholds. For example, thresholds of 100 and 300 with endExp
-		// 250 give 150 / 200 = 0.75. The float casts keep the division from truncating to a whole
-		// number.
-		barFillImage.fillAmount = (float)(endExp - expStartLevel) / (float)(expEndLevel - expStartLevel);
+        var expStartLevel = GameData_ExpCurve.ExpRequiredForLevel(levelEnd);
+        var expEndLevel = GameData_ExpCurve.ExpRequiredForLevel(levelEnd + 1);
+		// Fill is how far endExp has gone into the new level: past its threshold, divided by the
+		// gap to the next level's. For example, thresholds of 100 and 300 with endExp 250 give
+		// 150 / 200 = 0.75. The float casts keep the division from truncating to a whole number.
+		// At max exp the bar is full, as the exp bar shows it.
+		barFillImage.fillAmount = endExp >= GameData_ExpCurve.MaxExp(characterData.quality) ? 1f
+			: (float)(endExp - expStartLevel) / (float)(expEndLevel - expStartLevel);
 	}
 }

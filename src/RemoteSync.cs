@@ -12,9 +12,14 @@ public class RemoteSync : MonoBehaviour
 		RemoteSettings.Updated += new RemoteSettings.UpdatedEventHandler(UpdateRemoteSettings);
     }
 
+	void OnDestroy()
+	{
+		RemoteSettings.Updated -= new RemoteSettings.UpdatedEventHandler(UpdateRemoteSettings);
+	}
+
 	void UpdateRemoteSettings()
     {
-		InterstitialCooldown = RemoteSettings.GetInt("InterstitialCooldown");
-		BannerAd = RemoteSettings.GetBool("BannerAd");
+		InterstitialCooldown = RemoteSettings.GetInt("InterstitialCooldown", InterstitialCooldown);
+		BannerAd = RemoteSettings.GetBool("BannerAd", BannerAd);
 	}
 }

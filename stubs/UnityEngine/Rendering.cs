@@ -14,6 +14,7 @@ namespace UnityEngine
 		public float length;
 		public float normalizedTime;
 		public int shortNameHash;
+		public bool IsName(string name) { return name.GetHashCode() == shortNameHash; }
 	}
 
 	public class Animator : Behaviour
@@ -58,6 +59,7 @@ namespace UnityEngine
 			if (clips.ContainsKey(name)) Play(name);
 		}
 		public void SetFloat(string name, float value) { floats[name] = value; }
+		public bool GetBool(string name) { return triggers.Contains(name); }
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
 		{

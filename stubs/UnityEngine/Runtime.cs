@@ -107,6 +107,8 @@ namespace UnityEngine
 	{
 		/// <summary>Where log lines go; the host points it at its output.</summary>
 		public static Action<string> sink = Console.WriteLine;
+		/// <summary>The host runs as a development build; a test may run it as a shipped one.</summary>
+		public static bool isDebugBuild { get; set; } = true;
 
 		public static void Log(object message) { sink("[log] " + message); }
 		public static void LogWarning(object message) { sink("[warning] " + message); }

@@ -48,6 +48,7 @@ public class AfterMatchTests
 			Assert.Contains("prText0 = \"80\"", screens[5]);
 			Assert.Contains("prText1 = \"90\"", screens[5]);
 			Assert.Contains("barText = \"0/100\"", screens[5]);
+			Assert.Contains("barFillImage fill 0.00", screens[5]);
 			Assert.DoesNotContain("Continue (button)", screens[5].Substring(0, screens[5].IndexOf("Canvas/LevelUp]")));
 			Assert.DoesNotContain("Canvas/LevelUp]", screens[6]);
 			Assert.Contains("barText = \"50/100\"", screens[6]);
@@ -57,7 +58,7 @@ public class AfterMatchTests
 			Assert.Equal("150", HostSession.Pref(output.Substring(output.IndexOf("> press WatchVideo")), "coins"));
 			string stages = screens[7];
 			Assert.Contains("[UI_Container/Canvas/StageSelect] (On)", stages);
-			Assert.Contains("Stage1 (button)\n", stages);
+			Assert.Contains("Stage1 (button) (Open_Idle)\n", stages);
 			Assert.Contains("Stage2 (button, disabled)", stages);
 			Assert.Contains("medalNode", stages.Substring(stages.IndexOf("Stage0"), stages.IndexOf("Stage1") - stages.IndexOf("Stage0")));
 			// A loss offers Restart and Exit, no Next; the win after the restart offers Next alone, and only once.
@@ -96,7 +97,7 @@ public class AfterMatchTests
 			Assert.DoesNotContain("LevelSelect_SummerSlam", screens[1]);
 			Assert.Contains("nameText = \"ROOKIE CUP\"", screens[2]);
 			Assert.Contains("progressBar fill 0.00", screens[2]);
-			Assert.Contains("Stage0 (button)\n", screens[3]);
+			Assert.Contains("Stage0 (button) (Open_Idle)\n", screens[3]);
 			Assert.Contains("Stage1 (button, disabled)", screens[3]);
 			Assert.Contains("no shown button named Stage1", output);
 			Assert.Contains("titleText = \"MATCH 1\"", screens[4]);
@@ -122,10 +123,24 @@ public class AfterMatchTests
 			Assert.Contains("playerPR = \"360\"", screens[3]);
 			Assert.Contains("expText = \"400 XP\"", screens[3]);
 			Assert.Contains("[UI_Container/Canvas/StageSelect_SummerSlam] (On)", screens[4]);
-			Assert.Contains("Stage1 (button)\n", screens[4]);
+			Assert.Contains("Stage1 (button) (Open_Idle)\n", screens[4]);
 			Assert.Equal("1", HostSession.Pref(output, "Wimbledon_series_event_unlocked"));
 			Assert.Equal("1", HostSession.Pref(output, "Wimbledon_current_event"));
 			Assert.Equal("(unset)", HostSession.Pref(output, "series_event_unlocked"));
+		}
+	}
+
+	[Fact]
+	public void WinningTheLastEventOfASeriesPlaysTheNextSeriesUnlockIntoItsOpenState()
+	{
+		using (HostSession host = new HostSession())
+		{
+			File.WriteAllText(host.PrefsFile, "{\"series_event_unlocked\":4,\"current_event\":4}");
+			string output = host.Run("tap T; press Play; press Challenge; press Series0; press Stage4; press Play; wait 8; tap C; wait 6; "
+				+ "press Next; wait 4; press Continue; wait 5; press Continue; wait 0.5; show; wait 2; show");
+			string[] screens = output.Split("--- screen");
+			Assert.Contains("Series1 (button) (Unlock)", screens[1]);
+			Assert.Contains("Series1 (button) (Open_Idle)", screens[2]);
 		}
 	}
 
@@ -176,7 +191,7 @@ public class AfterMatchTests
 
 	// ------------------------------------------------------------------ in-process: the game's own rules
 
-	static GameData LoadGameData()
+	internal static GameData LoadGameData()
 	{
 		PlayerPrefs.DeleteAll();
 		GameObject go = new GameObject("GameData");

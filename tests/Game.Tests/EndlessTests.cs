@@ -30,6 +30,8 @@ public class EndlessTests
 			string won = after.Substring(0, after.IndexOf("> prefs"));
 			Assert.Equal(6, Regex.Matches(won, "LadderEntry").Count);
 			Assert.Contains("Ladder scrolled to (0.0, 0.2)", won);
+			// The new sixth stage draws from its own rarity range (rare only), not stage 1's.
+			Assert.Matches("^(Cora Comet|Finn Frost)$", Regex.Match(won, "characterName = \"([^\"]*)\"").Groups[1].Value);
 
 			string back = HostSession.LastScreen(output);
 			Assert.Contains("[UI_Container/Canvas/StageInfo_Endless]", back);

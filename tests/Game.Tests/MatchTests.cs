@@ -1,5 +1,6 @@
 // J4-J9: playing a match by typed input.
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 public class MatchTests
@@ -166,6 +167,28 @@ public class MatchTests
 			string menu = host.Run("click 523 585; click 100 559; prefs coins");
 			Assert.Equal("1000", HostSession.Pref(menu, "coins"));
 		}
+	}
+
+	[Fact]
+	public void AShippedBuildIgnoresTheCheatKeys()
+	{
+		AfterMatchTests.LoadGameData();
+		PlayerPrefs.SetInt("coins", 5);
+		UnityEngine.Debug.isDebugBuild = false;
+		try
+		{
+			foreach (KeyCode key in new[] { KeyCode.A, KeyCode.R })
+			{
+				Engine.Step(() => Input.PressKey(key));
+				Engine.Step(() => Input.ReleaseKey(key));
+			}
+		}
+		finally
+		{
+			UnityEngine.Debug.isDebugBuild = true;
+		}
+		Assert.Equal(0, PlayerPrefs.GetInt("series_unlocked"));
+		Assert.Equal(5, PlayerPrefs.GetInt("coins"));
 	}
 
 	[Fact]

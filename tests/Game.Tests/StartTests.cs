@@ -27,6 +27,21 @@ public class StartTests
 	}
 
 	[Fact]
+	public void TheGameDataReadsItsDecimalsAlikeWhereTheDeviceWritesADecimalComma()
+	{
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			Assert.Equal(1.05f, AfterMatchTests.LoadGameData().characters["Duke"].playerNetMovementSpeedMultiplier);
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+	}
+
+	[Fact]
 	public void J2_FirstPlayGoesToTheFirstMatchAndLaterPlaysToModeSelect()
 	{
 		using (HostSession host = new HostSession())
