@@ -241,6 +241,7 @@ public static class ScreenPrinter
 		Text text = go.GetComponent<Text>();
 		Button button = go.GetComponent<Button>();
 		Image image = go.GetComponent<Image>();
+		Animator animator = go.GetComponent<Animator>();
 		bool plainLeaf = t.childCount == 0 && go.GetComponents<Component>().Length == 1;
 		if (text != null || button != null || image != null || inner.Length > 0 || plainLeaf)
 		{
@@ -248,7 +249,7 @@ public static class ScreenPrinter
 			if (text != null) line += " = \"" + text.text + "\"";
 			if (button != null) line += button.interactable && button.enabled ? " (button)" : " (button, disabled)";
 			if (image != null && image.fillAmount < 1f) line += " fill " + image.fillAmount.ToString("0.00");
-			if (go.GetComponent<Animator>() != null && go.GetComponent<Animator>().state != "") line += " (" + go.GetComponent<Animator>().state + ")";
+			if (animator != null && animator.state != "") line += " (" + animator.state + ")";
 			if (go.GetComponent<ScrollRect>() != null) line += " scrolled to " + go.GetComponent<ScrollRect>().normalizedPosition;
 			sb.AppendLine(line);
 		}
