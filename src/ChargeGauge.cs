@@ -100,6 +100,8 @@ public class ChargeGauge : MonoBehaviour {
 			instance.meshNode.SetActive(true);
 
 			instance.triggerObject = triggerObject;
+			Vector3 pos = triggerObject.transform.position;
+			instance.isGaugeLeftOfPlayer = pos.x < 0;
 			instance.UpdatePosition();
 
 			instance.PlayPFX();
@@ -115,9 +117,6 @@ public class ChargeGauge : MonoBehaviour {
 			instance.isDespawnAnimation = false;
 
 			instance.currentValue = -1;
-
-			Vector3 pos = triggerObject.transform.position;
-			instance.isGaugeLeftOfPlayer = pos.x < 0;
 		}
 	}
 

@@ -23,8 +23,13 @@ public class ScrollingUV : MonoBehaviour
             targetProperties[0] = "_MainTex";
 		}
 
-		mat = Instantiate(target.material);
+		mat = Instantiate(target.sharedMaterial);
 		target.material = mat;
+	}
+
+	void OnDestroy()
+	{
+		Destroy(mat);
 	}
 
 	void FixedUpdate()

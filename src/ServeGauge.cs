@@ -47,6 +47,8 @@ public class ServeGauge : MonoBehaviour
 
 	public static void Show(GameObject triggerObject)
 	{
+		// cancel a despawn still pending from the last hide
+		instance.StopAllCoroutines();
 		instance.gameObject.SetActive(true);
 		instance.meshNode.SetActive(true);
 		instance.triggerObject = triggerObject;

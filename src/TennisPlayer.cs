@@ -1066,7 +1066,7 @@ public class TennisPlayer : MonoBehaviour
     public void UpdateAimingReticulePosition()
     {
         float accuracyTargetPositionX = 0.5f + ( chargeTargetPosition - 0.5f ) * Mathf.Clamp01( stats.accuracy / 100f );
-        Vector3 reticulePosition = TennisCourt.instance.GetDoublesLocation(false, accuracyTargetPositionX, 0.85f);
+        Vector3 reticulePosition = TennisCourt.instance.GetSinglesLocation(false, accuracyTargetPositionX, 0.85f);
         aimingReticule.transform.position = reticulePosition;
         aimingReticuleDespawn.transform.position = reticulePosition;
     }

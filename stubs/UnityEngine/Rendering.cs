@@ -173,6 +173,8 @@ namespace UnityEngine
 			get { return materials.Length > 0 ? materials[0] : null; }
 			set { materials = new[] { value }; }
 		}
+
+		public Material sharedMaterial { get { return material; } }
 	}
 
 	public class MeshRenderer : Renderer { }
