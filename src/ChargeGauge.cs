@@ -85,7 +85,7 @@ public class ChargeGauge : MonoBehaviour {
 				}
 			} else {
 				instance.effectsLevel = TennisCourt.instance.ball.ConvertChargePercentToEffectsLevel(chargeLevel);
-				instance.animator.Play("Charge_01", 0, Mathf.Clamp01((float)instance.effectsLevel * 0.25f));
+				instance.animator.Play("Charge_01", 0, Mathf.Clamp01(instance.effectsLevel * 0.25f));
 				instance.animator.speed = 0;
 				instance.isFullyCharged = false;
 				instance.isSpawnAnimation = false;

@@ -70,7 +70,7 @@ public class LevelUp_ProgressBar : MonoBehaviour
         // If current value is greater than target value set target as current
         if (currentValue >= valueInterpEnd)
         {
-            currentValue = (float)valueInterpEnd;
+            currentValue = valueInterpEnd;
             isAnimating = false;
 
             // Callback
