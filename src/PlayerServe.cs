@@ -176,16 +176,16 @@ public class PlayerServe
     // ---------------------------
     public void PerformServe()
     {
-        var q = chargeLevel = serveQuality;
+        chargeLevel = serveQuality;
 
-        player.ball.SetChargeLevel(q);
+        player.ball.SetChargeLevel(serveQuality);
         BallPathModifiers modifiers = player.ball.currentBallEffects.pathModifiersServe;
         float launchAngleDeg = UnityEngine.Random.Range(modifiers.minLaunchAngleDeg, modifiers.maxLaunchAngleDeg);
-        float spinX = modifiers.maxSpinDeg * UnityEngine.Random.Range(-q, q); // clockwise / -counter clockwise
+        float spinX = modifiers.maxSpinDeg * UnityEngine.Random.Range(-serveQuality, serveQuality); // clockwise / -counter clockwise
 
-        if (q <= serveData.failedServeAccuracyReq) // failed serve
+        if (serveQuality <= serveData.failedServeAccuracyReq) // failed serve
         {
-            float randomChance = 1.0f - Mathf.Clamp01(q / serveData.failedServeAccuracyReq);
+            float randomChance = 1.0f - Mathf.Clamp01(serveQuality / serveData.failedServeAccuracyReq);
             if (UnityEngine.Random.Range(0.0f, 1.0f) <= randomChance)
             {
                 GenerateServeTarget(0.1f); // double fault
@@ -205,7 +205,7 @@ public class PlayerServe
                                          launchAngleDeg,
                                          0);
             }
-            player.ball.HitBall(true, true, q, player.stats.power);
+            player.ball.HitBall(true, true, serveQuality, player.stats.power);
         }
         else // successful serve
         {
@@ -214,10 +214,10 @@ public class PlayerServe
                                      serveTarget,
                                      launchAngleDeg,
                                      spinX);
-            player.ball.HitBall(true, true, q, player.stats.power);
+            player.ball.HitBall(true, true, serveQuality, player.stats.power);
 
             // SFX / VFX
-            ShotDisplayText.Show(player.gameObject, q, true);
+            ShotDisplayText.Show(player.gameObject, serveQuality, true);
         }
 
         player.basePlayer.PlayServeBallSFX();
