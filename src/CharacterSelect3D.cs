@@ -190,11 +190,11 @@ public class CharacterSelect3D : MonoBehaviour
     {
         // Find hat transform on the specified character
         string holderTransform = hat.isHeadband ? "Headband_Transform" : "Hat_Transform";
-        GameObject characterHolder = UnityUtil.FindChild(characterMeshes[character].mesh.transform, holderTransform);
+        GameObject hatHolder = UnityUtil.FindChild(characterMeshes[character].mesh.transform, holderTransform);
 
-        if (characterHolder != null)
+        if (hatHolder != null)
         {
-            hatMeshes[hat].mesh.transform.SetParent(characterHolder.transform, false);
+            hatMeshes[hat].mesh.transform.SetParent(hatHolder.transform, false);
             hatMeshes[hat].SetLockedState(!GameData.IsHatUnlocked(hat.identifier), lockedCharacterMaterial, lockedCharacterShader_Texture);
         }
     }

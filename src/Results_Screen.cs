@@ -509,10 +509,10 @@ public class Results_Screen : MonoBehaviour
 		{
 			// come up with a custom prize for this stage
 
-			var targetStage = GameData_EndlessMode.CurrentEndlessStage();
+			var currentStage = GameData_EndlessMode.CurrentEndlessStage();
 			// Rewards are read for the stage after the current one; for example, a current stage
 			// of 4 reads the entry for stage 5.
-			var stageRewards = GameData_EndlessMode.instance.FindRewardForStageNumber(targetStage + 1);
+			var stageRewards = GameData_EndlessMode.instance.FindRewardForStageNumber(currentStage + 1);
 
 			// if we ran out, just return experience
 
@@ -546,7 +546,7 @@ public class Results_Screen : MonoBehaviour
 								  stageRewards.racket != string.Empty ? stageRewards.racket : stageRewards.hat;
 
 				// A stage item is always offered, with no coins alongside it.
-				reward.itemChance = 1.0f;
+				reward.itemChance = REWARD_CHANCE_ITEM;
 				reward.coins = 0;
 			}
 

@@ -165,8 +165,8 @@ public class TennisPlayerAI : MonoBehaviour
 
     public float ChargeValue()
     {
-        float chargeValue = ball.powerShot ? dazeChargeMultiplier : 1.0f;
-        return basePlayer.chargeUpState.chargeValue * chargeValue;
+        float chargeMultiplier = ball.powerShot ? dazeChargeMultiplier : 1.0f;
+        return basePlayer.chargeUpState.chargeValue * chargeMultiplier;
     }
     public void OnBallHit(bool hitByPlayer, bool serve) { state.OnBallHit(hitByPlayer, serve); }
     public void OnBallBounced() { state.OnBallBounced(); }

@@ -72,9 +72,9 @@ public class TennisPlayer_Base : MonoBehaviour {
 		// if we are using a hat/headband
 		if(hatData != null) {
 			// get the transformation name of the required head gear
-			string transform = hatData.isHeadband ? "Headband_Transform" : "Hat_Transform";
+			string transformName = hatData.isHeadband ? "Headband_Transform" : "Hat_Transform";
 			// and find that transformation from the newly created character
-			GameObject hatPosition = UnityUtil.FindChild(meshInstanceCharacter.transform, transform);
+			GameObject hatPosition = UnityUtil.FindChild(meshInstanceCharacter.transform, transformName);
 			// once we have found a transform
 			if(hatPosition != null) {
 				// create the item that goes on the character 
@@ -84,7 +84,7 @@ public class TennisPlayer_Base : MonoBehaviour {
 
 			} else {
 				// report if we couldn't find the transform
-				Debug.Log("could not find transform: " + transform + " in character: " + characterData.identifier);
+				Debug.Log("could not find transform: " + transformName + " in character: " + characterData.identifier);
 
 			}
 		}
